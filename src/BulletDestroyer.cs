@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class BulletDestroyer : MonoBehaviour 
+{
+    void OnTriggerEnter2D(Collider2D collision)
+    {
+        if(collision.tag == "Bullet")
+        {
+            Destroy(collision.gameObject);
+        }
+    }
+}

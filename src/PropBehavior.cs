@@ -1,0 +1,109 @@
+using UnityEngine;
+using DG.Tweening;
+using ExitGames.Client.Photon;
+
+public class PropBehavior : MonoBehaviour 
+{      
+    public PropType type;
+
+    [SerializeField]
+    private GameObject explosion;
+
+    void Start()
+    {
+        transform.localScale = new Vector3();
+        transform.DOScale(1, 0.3f);
+    }
+
+    void OnTriggerEnter2D(Collider2D collision)
+    {
+        if(collision.tag == "Player")
+        {
+            if(PhotonNetwork.isMasterClient)
+            {
+                RemoveFromRoomProperties();
+            }
+           
+            Destroy(gameObject);
+
+            var player = collision.gameObject.GetComponent<PlayerController>();
+            
+           
+            if (player.photonView.isMine)
+            {
+                player.PickUpProp(type);
+                var exp = Instantiate(explosion, transform.position, Quaternion.identity);
+                Destroy(exp, 1.5f);
+            }
+        }
+        else if(collision.tag == "Bot")
+        {
+            if (PhotonNetwork.isMasterClient)
+            {
+                RemoveFromRoomProperties();
+            }
+
+            collision.gameObject.GetComponent<BotController>().PickProp(type);
+
+            Destroy(gameObject);
+            
+        }
+    }
+
+    void RemoveFromRoomProperties()
+    {
+        string hpAttr;
+
+        if (type == PropType.Health)
+        {
+            hpAttr = (string)PhotonNetwork.room.CustomProperties["propHAttr"];
+            if(hpAttr.Length == 0)
+            {
+                return;
+            }
+        }
+        else
+        {
+            return;
+        }
+
+        string[] HP_ATTR = hpAttr.Split(new char[1] { '|' }); // all data
+
+        int needToRemove = -1;
+
+        for (int i = 0; i < HP_ATTR.Length; i++)
+        {
+            string[] prop = HP_ATTR[i].Split(','); 
+
+            if (float.Parse(prop[0]) == transform.position.x)
+            {
+                if (float.Parse(prop[1]) == transform.position.y)
+                {
+                    needToRemove = i;
+                    break;
+                }
+            }
+        }
+
+        hpAttr = string.Empty;
+
+        for (int i = 0; i < HP_ATTR.Length - 1; i++)
+        {
+            if(i == needToRemove)
+            {
+                continue;
+            }
+
+            if (hpAttr == string.Empty)
+            {
+                hpAttr = HP_ATTR[i];
+            }
+            else
+            {
+                hpAttr += "|" + HP_ATTR[i];
+            }
+        }
+
+        PhotonNetwork.room.SetCustomProperties(new Hashtable() { { "propHAttr", hpAttr } });         
+    }
+}

@@ -1,0 +1,116 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// The master client spawns a random prop at a free spawn point every propSpawnTime seconds. It
+/// records the position in room properties so clients that join later can recreate it.
+/// </summary>
+public class PropSpawner : Photon.PunBehaviour
+{
+    [SerializeField]
+    public LayerMask mask;
+
+    [SerializeField]
+    private GameObject[] propPrefabs = null;
+
+    [SerializeField]
+    private Transform[] spawnPoints = null;
+
+    private float propSpawnTime;
+
+    private float timer;
+
+    void Awake()
+    {
+        propSpawnTime = ServiceProvider.GetSettings().propSpawnTime;
+    }
+
+    void Start()
+    {
+        // Other clients rebuild existing props from the room property instead of spawning their
+        // own.
+        if (!PhotonNetwork.isMasterClient)
+        {
+            InitPropsFromHashTable();
+        }
+    }
+
+    void Update()
+    {
+        if (!PhotonNetwork.isMasterClient) return;
+
+        timer += Time.deltaTime;
+
+        if(timer >= propSpawnTime)
+        {
+            InitializeSpawning();
+            timer = 0;
+        }
+
+    }
+
+    /// <summary>
+    /// Reads the "x,y|x,y" list from propHAttr and spawns every entry with prefab index 1.
+    /// </summary>
+    private void InitPropsFromHashTable()
+    {
+        string propHAttr = (string)PhotonNetwork.room.CustomProperties["propHAttr"];
+
+        if (propHAttr == null) 
+            return;
+
+        if (propHAttr.Length == 0) 
+            return;
+
+        string[] allPowerups = propHAttr.Split('|');
+
+        for (int i = 0; i < allPowerups.Length; i++)
+        {
+            string[] allparams = allPowerups[i].Split(',');
+            SpawnProp(1, new Vector3(float.Parse(allparams[0]), float.Parse(allparams[1])));
+        }
+    }
+
+    /// <summary>
+    /// Examples: an empty string plus (1.5, 2) gives "1.5,2"; adding (3, 4) then gives "1.5,2|3,4".
+    /// </summary>
+    private string InsertNewValue(Vector3 pos, string props)
+    {
+        if (props == string.Empty)
+            return pos.x + "," + pos.y;
+        else props += "|" + pos.x + "," + pos.y;
+
+        return props;
+    }
+
+    private void InitializeSpawning()
+    {      
+        int spawnIndex = Random.Range(0, spawnPoints.Length);
+
+        // If anything on mask occupies the point, this tick is skipped and nothing is spawned
+        // until the next interval.
+        if (!Physics2D.OverlapPoint(spawnPoints[spawnIndex].position, mask))
+        {
+            int randomProp = Random.Range(0, propPrefabs.Length);
+
+            // Type 0 is recorded under propHAttr and every other type under propMAttr.
+            string attrName = (int)propPrefabs[randomProp].GetComponent<PropBehavior>().type == 0 ? "propHAttr" : "propMAttr";
+
+            string propValue = (string)PhotonNetwork.room.CustomProperties[attrName];
+            propValue = InsertNewValue(spawnPoints[spawnIndex].position, propValue);
+
+            PhotonNetwork.room.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { attrName, propValue } }, null, false);
+
+            // The room property serves later joiners; this RPC serves the clients already present.
+            photonView.RPC("SpawnProp", PhotonTargets.All, randomProp, spawnPoints[spawnIndex].position);
+        }
+    }
+
+    [PunRPC]
+    private void SpawnProp(int key, Vector3 pos)
+    {
+         GameObject prefab = Instantiate(propPrefabs[key]);
+         prefab.transform.position = pos;
+    }
+
+}
