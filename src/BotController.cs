@@ -275,7 +275,7 @@ public class BotController : MonoBehaviour
 
 	public void PickProp(PropType type)
 	{
-		if (type == PropType.HP)
+		if (type == PropType.Health)
 		{
 			// Healing has no upper limit, so health can rise above 100.
 			health += 25;
