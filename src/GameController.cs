@@ -292,6 +292,7 @@ public class GameController : Photon.PunBehaviour
         // up keeps the window from offering the same level twice.
         if (wp.price <= money)
         {
+            float paid = wp.price;
             money -= wp.price;
             wp.state++;
             CheckWeaponPrice();
@@ -303,7 +304,7 @@ public class GameController : Photon.PunBehaviour
             audioSrc.Play();
             analytics.SendEvent(analytics.SELLING_PURCHASE, new Dictionary<string, string>() { { analytics.KEY_CURRENCY, analytics.KEY_ROUND_CURRENCY },
                    {  analytics.KEY_ITEM, weaponSystem.weapons.Find(x=>x.weaponKey == wpnKey).weaponName},
-                   {  analytics.KEY_COST, wp.price.ToString()},           });
+                   {  analytics.KEY_COST, paid.ToString()},           });
         }
         else
         {
