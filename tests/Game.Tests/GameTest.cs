@@ -53,9 +53,23 @@ namespace Game.Tests
             return UnityEngine.Object.FindObjectOfType<T>();
         }
 
+        /// <summary>A label's text, shown or not.</summary>
         protected static string Text(string label)
         {
-            return GameObject.Find(label).GetComponent<UILabel>().text;
+            return Child(GameObject.Find("UI Root").transform, label).GetComponent<UILabel>().text;
+        }
+
+        private static Transform Child(Transform parent, string name)
+        {
+            for (int i = 0; i < parent.childCount; i++)
+            {
+                Transform found = parent.GetChild(i).name == name ? parent.GetChild(i) : Child(parent.GetChild(i), name);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
         }
 
         protected static bool Shown(string name)
