@@ -56,7 +56,11 @@ public class HashComparer
 
 	private float SumAll(float[] args)
 	{
-		return 0;
+		float sum = 0;
+		foreach (float num in args)
+			sum += num;
+
+		return sum;
 	}
 
 
