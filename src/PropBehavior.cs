@@ -87,7 +87,7 @@ public class PropBehavior : MonoBehaviour
 
         hpAttr = string.Empty;
 
-        for (int i = 0; i < HP_ATTR.Length - 1; i++)
+        for (int i = 0; i < HP_ATTR.Length; i++)
         {
             if(i == needToRemove)
             {
