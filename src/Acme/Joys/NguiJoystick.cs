@@ -16,7 +16,7 @@ namespace Acme.Joys
 
         public void Unlisten()
         {
-
+            Stick.Listen(null, null);
         }
     }
 }
