@@ -83,6 +83,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheTopLevelOffersNoFurtherUpgrade()
+        {
+            Play();
+            Game.SetBonusMoney(700f);
+            for (int level = 1; level <= 4; level++)
+            {
+                Host.Click("Upgrade_PISTOL");
+            }
+            Assert.False(Shown("Upgrade_PISTOL"));
+            Assert.Equal("0", Text("RespawnMoney"));
+            Assert.Equal(4f, Get<WeaponProgress[]>(Game, "weaponState")[0].state);
+        }
+
+        [Fact]
         public void LeaderboardShowsTheTopFiveLiveAndToggles()
         {
             Play();
