@@ -18,7 +18,31 @@ namespace Acme.Ad
         }
     }
 
-    public class AdVideoProvider : IAdvertiseProvider
+    /// <summary>Prints what it would show or preload.</summary>
+    public abstract class AdProvider : IAdvertiseProvider
+    {
+        private readonly string placement;
+
+        protected AdProvider(AdvertiseKind kind, string placement)
+        {
+            Kind = kind;
+            this.placement = placement;
+        }
+
+        public AdvertiseKind Kind { get; private set; }
+
+        public void Show()
+        {
+            Debug.Log("Ad: " + Kind.ToString().ToLowerInvariant() + " shown (" + placement + ")");
+        }
+
+        public void Preload()
+        {
+            Debug.Log("Ad: " + Kind.ToString().ToLowerInvariant() + " preloaded (" + placement + ")");
+        }
+    }
+
+    public class AdVideoProvider : AdProvider
     {
         [Serializable]
         public class Settings
@@ -26,27 +50,12 @@ namespace Acme.Ad
             public string placement = "rewarded_video";
         }
 
-        private readonly Settings settings;
-
-        public AdVideoProvider(Settings settings)
+        public AdVideoProvider(Settings settings) : base(AdvertiseKind.Video, settings.placement)
         {
-            this.settings = settings ?? new Settings();
-        }
-
-        public AdvertiseKind Kind { get { return AdvertiseKind.Video; } }
-
-        public void Show()
-        {
-            Debug.Log("Ad: video shown (" + settings.placement + ")");
-        }
-
-        public void Preload()
-        {
-            Debug.Log("Ad: video preloaded (" + settings.placement + ")");
         }
     }
 
-    public class AdInterstitialProvider : IAdvertiseProvider
+    public class AdInterstitialProvider : AdProvider
     {
         [Serializable]
         public class Settings
@@ -54,23 +63,8 @@ namespace Acme.Ad
             public string placement = "interstitial";
         }
 
-        private readonly Settings settings;
-
-        public AdInterstitialProvider(Settings settings)
+        public AdInterstitialProvider(Settings settings) : base(AdvertiseKind.Interstitial, settings.placement)
         {
-            this.settings = settings ?? new Settings();
-        }
-
-        public AdvertiseKind Kind { get { return AdvertiseKind.Interstitial; } }
-
-        public void Show()
-        {
-            Debug.Log("Ad: interstitial shown (" + settings.placement + ")");
-        }
-
-        public void Preload()
-        {
-            Debug.Log("Ad: interstitial preloaded (" + settings.placement + ")");
         }
     }
 

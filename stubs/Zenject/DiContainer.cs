@@ -20,7 +20,6 @@ namespace Zenject
 
         private readonly List<Binder> bindings = new List<Binder>();
         private readonly Dictionary<Type, object> singletons = new Dictionary<Type, object>();
-        private readonly List<Type> signals = new List<Type>();
 
         public Binder Bind<TContract>()
         {
@@ -38,10 +37,9 @@ namespace Zenject
             return Add(new Binder(typeof(T)) { Instance = instance, HasInstance = true });
         }
 
-        /// <summary>Only recorded: signals are not fired by the stand-in.</summary>
+        /// <summary>Nothing more: signals are not fired by the stand-in.</summary>
         public void DeclareSignal<T>()
         {
-            signals.Add(typeof(T));
         }
 
         public T Resolve<T>()

@@ -49,18 +49,6 @@ namespace Zenject
         [SerializeField]
         private List<ScriptableObjectInstaller> scriptableObjectInstallers = new List<ScriptableObjectInstaller>();
 
-        public List<MonoInstaller> Installers
-        {
-            get { return monoInstallers; }
-            set { monoInstallers = value; }
-        }
-
-        public List<ScriptableObjectInstaller> ScriptableObjectInstallers
-        {
-            get { return scriptableObjectInstallers; }
-            set { scriptableObjectInstallers = value; }
-        }
-
         private void Awake()
         {
             // Taken first, so objects the container makes (and injects itself) are not injected twice.
