@@ -122,11 +122,11 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public bool activeSelf { get { return active; } }
+        public GameObject gameObject { get { return this; } }
         public bool activeInHierarchy
         {
             get { return active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
-        public GameObject gameObject { get { return this; } }
 
         public GameObject() : this("New Game Object")
         {
@@ -192,12 +192,6 @@ namespace UnityEngine
             return components.OfType<T>().ToArray();
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            T own = GetComponent<T>();
-            return own != null ? own : transform.children.Select(c => c.gameObject.GetComponentInChildren<T>()).FirstOrDefault(x => x != null);
-        }
-
         public bool CompareTag(string value)
         {
             return tag == value;
@@ -234,11 +228,6 @@ namespace UnityEngine
         public T[] GetComponents<T>()
         {
             return gameObject.GetComponents<T>();
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return gameObject.GetComponentInChildren<T>();
         }
 
         public bool CompareTag(string value)

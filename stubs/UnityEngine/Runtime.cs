@@ -226,11 +226,9 @@ namespace UnityEngine
     {
         public AudioClip clip;
 
-        public bool isPlaying { get; private set; }
-
+        /// <summary>No sound: the clip set is what is kept.</summary>
         public void Play()
         {
-            isPlaying = clip != null;
         }
     }
 

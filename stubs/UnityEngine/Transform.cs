@@ -44,7 +44,6 @@ namespace UnityEngine
         }
 
         public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {
