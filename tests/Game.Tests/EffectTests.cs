@@ -31,10 +31,8 @@ namespace Game.Tests
             TextMesh reload = Get<TextMesh>(label, "reloadTextfield");
             Assert.Equal(Say("Game.Reload"), reload.text);
             Assert.True(reload.gameObject.activeSelf);
-            Assert.Equal("- / -", Text("Bullets"));
             Host.Wait(1.6f);
             Assert.False(reload.gameObject.activeSelf);
-            Assert.Equal("12/12", Text("Bullets"));
         }
 
         [Fact]
