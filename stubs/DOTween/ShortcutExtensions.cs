@@ -29,10 +29,10 @@ namespace DG.Tweening
             return LocalMove(target, new Vector3(0f, endValue, 0f), duration, false, true, false);
         }
 
-        /// <summary>Kills this target's tweens, setting their end first if complete; returns how many.</summary>
-        public static int DOKill(this Transform target, bool complete = false)
+        /// <summary>Kills this target's tweens where they are; returns how many.</summary>
+        public static int DOKill(this Transform target)
         {
-            return TweenRunner.Kill(target, complete);
+            return TweenRunner.Kill(target);
         }
 
         private static Tweener LocalMove(Transform target, Vector3 end, float duration, bool x, bool y, bool z)
@@ -65,7 +65,7 @@ namespace DG.Tweening
             return tween;
         }
 
-        internal static int Kill(Transform target, bool complete)
+        internal static int Kill(Transform target)
         {
             if (instance == null)
             {
@@ -76,10 +76,6 @@ namespace DG.Tweening
             foreach (Tween t in killed)
             {
                 t.alive = false;
-                if (complete && target != null)
-                {
-                    t.apply(1f);
-                }
             }
             return killed.Count;
         }

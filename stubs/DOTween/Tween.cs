@@ -8,9 +8,7 @@ namespace DG.Tweening
     public enum Ease
     {
         Linear,
-        InQuad,
         OutQuad,
-        InOutQuad,
         OutElastic,
     }
 
@@ -46,10 +44,6 @@ namespace DG.Tweening
             {
                 case Ease.Linear:
                     return t;
-                case Ease.InQuad:
-                    return t * t;
-                case Ease.InOutQuad:
-                    return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
                 case Ease.OutElastic:
                     return (float)(Math.Pow(2, -10 * t) * Math.Sin((10 * t - 0.75) * (2 * Math.PI / 3)) + 1);
                 default:

@@ -58,7 +58,7 @@ public static class PhotonNetwork
             return;
         }
         Hashtable expected = expectedCustomRoomProperties ?? new Hashtable();
-        Room match = PhotonServer.rooms.FirstOrDefault(r => r.IsVisible && r.IsOpen
+        Room match = PhotonServer.rooms.FirstOrDefault(r => r.IsVisible
             && (r.MaxPlayers == 0 || r.PlayerCount < r.MaxPlayers)
             && (expectedMaxPlayers == 0 || r.MaxPlayers == expectedMaxPlayers)
             && expected.All(e => r.CustomProperties.ContainsKey(e.Key) && object.Equals(r.CustomProperties[e.Key], e.Value)));
@@ -78,10 +78,7 @@ public static class PhotonNetwork
             return;
         }
         RoomOptions options = roomOptions ?? new RoomOptions();
-        Room created = PhotonServer.Open(roomName, options.CustomRoomProperties, options.MaxPlayers);
-        created.IsVisible = options.IsVisible;
-        created.IsOpen = options.IsOpen;
-        created.SetPropertiesListedInLobby(options.CustomRoomPropertiesForLobby);
+        Room created = PhotonServer.Open(roomName, null, options.MaxPlayers);
         PhotonServer.Enter(created, player);
         PhotonServer.RoomsChanged();
         SendCallback(b => b.OnJoinedRoom());

@@ -13,18 +13,12 @@ public sealed class PunRPC : Attribute { }
 /// <summary>Empty: the code only passes it along.</summary>
 public struct PhotonMessageInfo { }
 
+/// <summary>The stand-in serialises no view (one client), so none is made; it keeps its order.</summary>
 public class PhotonStream
 {
-    private readonly Queue<object> data;
-
-    public PhotonStream(bool write, object[] incomingData = null)
-    {
-        isWriting = write;
-        data = new Queue<object>(incomingData ?? new object[0]);
-    }
+    private readonly Queue<object> data = new Queue<object>();
 
     public bool isWriting { get; private set; }
-    public bool isReading => !isWriting;
 
     public void SendNext(object obj) => data.Enqueue(obj);
     public object ReceiveNext() => data.Dequeue();

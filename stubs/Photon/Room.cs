@@ -17,7 +17,6 @@ public class Room
     public byte MaxPlayers { get; set; }
     public int PlayerCount => players.Count;
     public bool IsVisible { get; set; } = true;
-    public bool IsOpen { get; set; } = true;
     public Hashtable CustomProperties { get; private set; } = new Hashtable();
     public string[] PropertiesListedInLobby { get; private set; } = new string[0];
 
@@ -63,10 +62,6 @@ public class PhotonPlayer
 public class RoomOptions
 {
     public byte MaxPlayers { get; set; }
-    public bool IsVisible { get; set; } = true;
-    public bool IsOpen { get; set; } = true;
-    public Hashtable CustomRoomProperties { get; set; }
-    public string[] CustomRoomPropertiesForLobby { get; set; }
 }
 
 public class TypedLobby { }
