@@ -162,6 +162,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADeathByAnotherPlayerReachesEveryClientThroughRpcKill()
+        {
+            PlayerController player = Ready(Stand);
+            PhotonPlayer bob = PhotonServer.AddPlayer("Bob");
+            Host.Wait(3f);
+            player.GetShot("Bob", bob.ID, 200f);
+            Assert.Contains("Bob " + Say("Log.Kill") + " Ann", Text("Messages"));
+            Assert.Equal("0", Text("Money"));
+        }
+
+        [Fact]
         public void KillingABotPaysAndIsLogged()
         {
             PlayerController player = Ready(Stand);
