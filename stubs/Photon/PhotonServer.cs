@@ -16,10 +16,12 @@ public static class PhotonServer
     }
 
     /// <summary>A visible, open room made by another client, whose player (ID 1) is its master.</summary>
-    public static Room HoldRoom(string name, string masterNickName, Hashtable properties, byte maxPlayers)
+    public static Room HoldRoom(string name, string masterNickName, Hashtable properties, byte maxPlayers, Hashtable masterProperties = null)
     {
         Room held = Open(name, properties, maxPlayers);
-        Enter(held, new PhotonPlayer(false, 0, masterNickName));
+        var master = new PhotonPlayer(false, 0, masterNickName);
+        master.SetCustomProperties(masterProperties);
+        Enter(held, master);
         RoomsChanged();
         return held;
     }

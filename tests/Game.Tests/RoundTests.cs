@@ -37,8 +37,7 @@ namespace Game.Tests
         public void JoinerTakesTheSmallerTeamOrItsOwnIdInDeathmatch(string mode, string hostTeam, string expected)
         {
             var ready = new Hashtable { { "roomReady", true }, { "GAME_TYPE", mode }, { "RefTime", 0f }, { "RED", 0f }, { "BLUE", 0f }, { "propHAttr", string.Empty } };
-            Room held = PhotonServer.HoldRoom("Held", "Host", ready, 6);
-            Get<List<PhotonPlayer>>(held, "players")[0].SetCustomProperties(new Hashtable { { "Team", hostTeam } });
+            PhotonServer.HoldRoom("Held", "Host", ready, 6, new Hashtable { { "Team", hostTeam } });
             Play(mode);
             Assert.Equal(expected, PhotonNetwork.player.CustomProperties["Team"]);
             Assert.Contains("Host", Enumerable.Range(1, 5).Select(i => Text("Board" + i + "Nick")));
