@@ -25,6 +25,9 @@ namespace Example
         public static Assets Load()
         {
             var assets = new Assets();
+            // The mixer asset's exposed volumes start at 0 dB, full volume.
+            assets.Mixer.SetFloat("MusicVol", 0f);
+            assets.Mixer.SetFloat("SoundVol", 0f);
             string path = Path.Combine(AppContext.BaseDirectory, "Resources", "GameData.json");
             using (var data = JsonDocument.Parse(File.ReadAllText(path)))
             {

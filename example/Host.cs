@@ -15,6 +15,9 @@ namespace Example
     {
         private static readonly Dictionary<string, UICamera.MouseOrTouch> touches = new Dictionary<string, UICamera.MouseOrTouch>();
 
+        public const string Commands = "click NAME, type TEXT, drag left|right X Y, release left|right, key K, wait SECONDS, "
+            + "network off|on, room DM|TDM RED|BLUE [X,Y|X,Y], player join|leave NAME, show, quit";
+
         public static Assets Assets { get; private set; }
         public static Prefabs Prefabs { get; private set; }
 
@@ -63,18 +66,57 @@ namespace Example
                     case "wait":
                         Wait(Number(rest));
                         return "waited " + rest + " s";
+                    case "network":
+                        Application.internetReachability = args[0] == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+                        return "network " + args[0];
+                    case "room":
+                        HoldRoom(args[0], args[1], args.Length > 2 ? args[2] : string.Empty);
+                        return "Host holds a " + args[0] + " room on " + args[1];
+                    case "player":
+                        return Player(args[0], args[1]);
                     case "show":
                         return Show();
                     case "quit":
                         return null;
                     default:
-                        return "unknown command: " + words[0] + " (click NAME, type TEXT, drag left|right X Y, release left|right, key K, wait SECONDS, show, quit)";
+                        return "unknown command: " + words[0] + " (" + Commands + ")";
                 }
             }
             catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
             {
                 return "bad arguments for " + words[0] + ": " + rest;
             }
+        }
+
+        /// <summary>Another player, Host, holds a ready room of that mode, on that team, with those health props.</summary>
+        public static void HoldRoom(string mode, string team, string healthProps)
+        {
+            var ready = new ExitGames.Client.Photon.Hashtable { { "roomReady", true }, { "GAME_TYPE", mode }, { "RefTime", 0f },
+                { "RED", 0f }, { "BLUE", 0f }, { "propHAttr", healthProps } };
+            PhotonServer.HoldRoom(null, "Host", ready, 6, new ExitGames.Client.Photon.Hashtable { { "Team", team } });
+        }
+
+        /// <summary>Another player joins or leaves the local player's room.</summary>
+        public static string Player(string action, string name)
+        {
+            if (action == "join")
+            {
+                if (PhotonNetwork.room == null)
+                {
+                    return "not in a room";
+                }
+                PhotonServer.AddPlayer(name);
+                Engine.Frame();
+                return name + " joined";
+            }
+            PhotonPlayer leaver = PhotonNetwork.playerList.FirstOrDefault(p => !p.IsLocal && p.NickName == name);
+            if (action != "leave" || leaver == null)
+            {
+                return action == "leave" ? "no player " + name + " in the room" : "player join|leave NAME";
+            }
+            PhotonServer.RemovePlayer(leaver);
+            Engine.Frame();
+            return name + " left";
         }
 
         private static float Number(string text)
@@ -168,17 +210,31 @@ namespace Example
             Engine.Run(seconds);
         }
 
-        /// <summary>The active labels and texts, and where the players, bots and props are.</summary>
+        /// <summary>The active labels, texts and name field, the mixer, and where the players, bots, props, bodies and explosions are.</summary>
         public static string Show()
         {
             var text = new StringBuilder("scene " + Engine.SceneName + "\n");
+            foreach (var window in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name.EndsWith("Window")))
+            {
+                text.Append("  " + window.name + " open\n");
+            }
             foreach (var label in UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.text.Length > 0))
             {
                 text.Append("  " + label.name + ": " + label.text.Replace("\n", " / ") + "\n");
             }
+            foreach (var field in UnityEngine.Object.FindObjectsOfType<UIInput>())
+            {
+                text.Append("  name field: " + field.value + "\n");
+            }
+            if (Assets.Mixer.GetFloat("MusicVol", out float music) && Assets.Mixer.GetFloat("SoundVol", out float sound))
+            {
+                text.Append("  mixer MusicVol " + music + ", SoundVol " + sound + "\n");
+            }
             foreach (var mesh in UnityEngine.Object.FindObjectsOfType<TextMesh>().Where(m => m.text.Length > 0))
             {
-                text.Append("  text " + mesh.text + "\n");
+                var info = mesh.GetComponent<PlayerInfoFollow>();
+                string health = info == null ? string.Empty : " health " + Math.Round(info.transform.GetChild(2).localScale.x * 100f, 2).ToString(CultureInfo.InvariantCulture) + "%";
+                text.Append((info == null ? "  text " : "  label ") + mesh.text + health + "\n");
             }
             foreach (var player in UnityEngine.Object.FindObjectsOfType<PlayerController>())
             {
@@ -190,7 +246,15 @@ namespace Example
             }
             foreach (var prop in UnityEngine.Object.FindObjectsOfType<PropBehavior>())
             {
-                text.Append("  prop " + prop.type + " at " + prop.transform.position + "\n");
+                text.Append("  prop " + prop.type + " at " + prop.transform.position + " turned " + prop.transform.rotation.eulerAngles.z.ToString("F0") + "\n");
+            }
+            foreach (var body in UnityEngine.Object.FindObjectsOfType<DeathBodyBehavior>())
+            {
+                text.Append("  death body at " + body.transform.position + "\n");
+            }
+            foreach (var explosion in UnityEngine.Object.FindObjectsOfType<Animator>())
+            {
+                text.Append("  " + explosion.name.Replace("(Clone)", string.Empty) + " at " + explosion.transform.position + "\n");
             }
             return text.ToString().TrimEnd();
         }

@@ -10,7 +10,7 @@ namespace Example
         {
             Host.Boot();
             Console.WriteLine(Host.Show());
-            Console.WriteLine("Commands: click NAME, type TEXT, drag left|right X Y, release left|right, key K, wait SECONDS, show, quit");
+            Console.WriteLine("Commands: " + Host.Commands);
             string line;
             while ((line = Console.ReadLine()) != null)
             {
