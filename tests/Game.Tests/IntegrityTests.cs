@@ -68,5 +68,16 @@ namespace Game.Tests
             Host.Drag("left", 100f, 0f);
             Assert.Equal(0f, axis.forward.Value);
         }
+
+        [Fact]
+        public void EachDragMovesTheStickByTheStepSinceThePreviousOne()
+        {
+            Play();
+            PlayerAxis axis = Get<PlayerAxis>(Find<GameController>(), "playerAxis");
+            Host.Drag("left", 0f, -100f);
+            Assert.Equal(-1f, axis.sideways.Value, 3);
+            Host.Drag("left", 0f, 20f);
+            Assert.InRange(axis.sideways.Value, 0.5f, 0.6f);
+        }
     }
 }

@@ -123,6 +123,7 @@ namespace Acme.Joys
                 {
                     Vector3 currentPosition = ray.GetPoint(distance);
                     Vector3 movement = currentPosition - _previous;
+                    _previous = currentPosition;
 
                     if (movement.x != 0f || movement.y != 0f)
                     {
