@@ -122,7 +122,7 @@ public class Bullet : MonoBehaviour
             return powerMax;
         }
 
-        if (currentLifeTime > dropStart && currentLifeTime < dropEnd)
+        if (currentLifeTime >= dropStart && currentLifeTime < dropEnd)
         {
             return powerMax - (((currentLifeTime - dropStart) / (dropEnd - dropStart)) * (powerMax - powerMin));       
         }

@@ -104,14 +104,17 @@ namespace Game.Tests
             Assert.Equal(75f, Get<float>(enemy, "health"));
         }
 
-        [Fact]
-        public void DamageFallsOffBetweenDropStartAndDropEnd()
+        /// <summary>The pistol's bullet hits a bot at -6.2 at exactly dropStart (4.00), and one at -4 at 6.00.</summary>
+        [Theory]
+        [InlineData(-6.2f, 75f, 75f)]
+        [InlineData(-4f, 78f, 82f)]
+        public void DamageFallsOffBetweenDropStartAndDropEnd(float enemyX, float lowest, float highest)
         {
             PlayerController player = Ready(Stand);
-            BotController enemy = Freeze(Bots().First(b => b.Team != player.Team), new Vector3(-4f, -8f));
+            BotController enemy = Freeze(Bots().First(b => b.Team != player.Team), new Vector3(enemyX, -8f));
             Shoot();
             Host.Wait(0.5f);
-            Assert.InRange(Get<float>(enemy, "health"), 78f, 82f);
+            Assert.InRange(Get<float>(enemy, "health"), lowest, highest);
         }
 
         [Fact]
