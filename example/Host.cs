@@ -89,11 +89,11 @@ namespace Example
         }
 
         /// <summary>Another player, Host, holds a ready room of that mode, on that team, with those health props.</summary>
-        public static void HoldRoom(string mode, string team, string healthProps)
+        public static Room HoldRoom(string mode, string team, string healthProps)
         {
             var ready = new ExitGames.Client.Photon.Hashtable { { "roomReady", true }, { "GAME_TYPE", mode }, { "RefTime", 0f },
                 { "RED", 0f }, { "BLUE", 0f }, { "propHAttr", healthProps } };
-            PhotonServer.HoldRoom(null, "Host", ready, 6, new ExitGames.Client.Photon.Hashtable { { "Team", team } });
+            return PhotonServer.HoldRoom(null, "Host", ready, 6, new ExitGames.Client.Photon.Hashtable { { "Team", team } });
         }
 
         /// <summary>Another player joins or leaves the local player's room.</summary>
@@ -109,10 +109,14 @@ namespace Example
                 Engine.Frame();
                 return name + " joined";
             }
-            PhotonPlayer leaver = PhotonNetwork.playerList.FirstOrDefault(p => !p.IsLocal && p.NickName == name);
-            if (action != "leave" || leaver == null)
+            if (action != "leave")
             {
-                return action == "leave" ? "no player " + name + " in the room" : "player join|leave NAME";
+                return "player join|leave NAME";
+            }
+            PhotonPlayer leaver = PhotonNetwork.playerList.FirstOrDefault(p => !p.IsLocal && p.NickName == name);
+            if (leaver == null)
+            {
+                return "no player " + name + " in the room";
             }
             PhotonServer.RemovePlayer(leaver);
             Engine.Frame();

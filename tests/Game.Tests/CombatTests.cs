@@ -274,9 +274,7 @@ namespace Game.Tests
         [Fact]
         public void ALaterJoinerRebuildsTheHealthPropsOfTheRoom()
         {
-            var ready = new ExitGames.Client.Photon.Hashtable { { "roomReady", true }, { "GAME_TYPE", "TDM" }, { "RefTime", 0f },
-                { "RED", 0f }, { "BLUE", 0f }, { "propHAttr", "0,12|12,0" } };
-            PhotonServer.HoldRoom("Held", "Host", ready, 6);
+            Host.HoldRoom("TDM", "RED", "0,12|12,0");
             Play();
             Assert.False(PhotonNetwork.isMasterClient);
             Host.Wait(20f);

@@ -166,9 +166,7 @@ namespace Game.Tests
         [Fact]
         public void PlayJoinsAReadyRoomOfThatModeOnly()
         {
-            var ready = new ExitGames.Client.Photon.Hashtable { { "roomReady", true }, { "GAME_TYPE", "TDM" }, { "RefTime", 0f },
-                { "RED", 0f }, { "BLUE", 0f }, { "propHAttr", string.Empty } };
-            Room held = PhotonServer.HoldRoom("Held", "Host", ready, 6);
+            Room held = Host.HoldRoom("TDM", "RED", string.Empty);
             Play("DM");
             Assert.NotEqual(held, PhotonNetwork.room);
             Host.Click("Leave");

@@ -36,8 +36,7 @@ namespace Game.Tests
         [InlineData("DM", "BLUE", "2")]
         public void JoinerTakesTheSmallerTeamOrItsOwnIdInDeathmatch(string mode, string hostTeam, string expected)
         {
-            var ready = new Hashtable { { "roomReady", true }, { "GAME_TYPE", mode }, { "RefTime", 0f }, { "RED", 0f }, { "BLUE", 0f }, { "propHAttr", string.Empty } };
-            PhotonServer.HoldRoom("Held", "Host", ready, 6, new Hashtable { { "Team", hostTeam } });
+            Host.HoldRoom(mode, hostTeam, string.Empty);
             Play(mode);
             Assert.Equal(expected, PhotonNetwork.player.CustomProperties["Team"]);
             Assert.Contains("Host", Enumerable.Range(1, 5).Select(i => Text("Board" + i + "Nick")));
