@@ -4,6 +4,9 @@ public class BoundaryDestroyer : MonoBehaviour
 {
     void OnTriggerExit2D(Collider2D collision)
     {
-        Destroy(collision.gameObject);
+        if (collision.tag == "Bullet")
+            collision.GetComponent<Bullet>().MarkAsDestroy();
+        else
+            Destroy(collision.gameObject);
     }
 }

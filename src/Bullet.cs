@@ -55,7 +55,7 @@ public class Bullet : MonoBehaviour
         }
     }
 
-    void MarkAsDestroy()
+    public void MarkAsDestroy()
     {
         hitTargets = new List<GameObject>();
         currentLifeTime = 0;      

@@ -6,7 +6,7 @@ public class BulletDestroyer : MonoBehaviour
     {
         if(collision.tag == "Bullet")
         {
-            Destroy(collision.gameObject);
+            collision.GetComponent<Bullet>().MarkAsDestroy();
         }
     }
 }

@@ -74,6 +74,15 @@ namespace Game.Tests
             prop.transform.position = new Vector3(40f, 0f);
             Host.Wait(0.1f);
             Assert.False(prop);
+
+            GameObject stray = DynamicObjectPool.instance.GetBullet(new Vector3(0f, 17.5f), Quaternion.identity);
+            Host.Wait(0.1f);
+            Assert.True(stray);
+            stray = DynamicObjectPool.instance.GetBullet(new Vector3(0f, 20f), Quaternion.identity);
+            Host.Wait(0.1f);
+            stray.transform.position = new Vector3(40f, 20f);
+            Host.Wait(0.1f);
+            Assert.True(stray);
         }
     }
 }
