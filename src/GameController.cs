@@ -288,9 +288,10 @@ public class GameController : Photon.PunBehaviour
 
         WeaponProgress wp = Array.Find<WeaponProgress>(weaponState, x=>x.key == wpnKey);
 
-        // Compares against the next-level price. Refreshing the prices right after the state goes
-        // up keeps the window from offering the same level twice.
-        if (wp.price <= money)
+        // Compares against the next-level price; -1 marks the top level, which has none.
+        // Refreshing the prices right after the state goes up keeps the window from offering the
+        // same level twice.
+        if (wp.price != -1 && wp.price <= money)
         {
             float paid = wp.price;
             money -= wp.price;

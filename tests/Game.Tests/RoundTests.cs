@@ -90,6 +90,7 @@ namespace Game.Tests
                 Host.Click("Upgrade_PISTOL");
             }
             Assert.False(Shown("Upgrade_PISTOL"));
+            Call(Game, "CheckWeaponUpdate", WeaponKey.PISTOL);
             Assert.Equal("0", Text("RespawnMoney"));
             Assert.Equal(4f, Get<WeaponProgress[]>(Game, "weaponState")[0].state);
         }
