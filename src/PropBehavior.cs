@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using DG.Tweening;
 using ExitGames.Client.Photon;
@@ -53,10 +54,11 @@ public class PropBehavior : MonoBehaviour
     void RemoveFromRoomProperties()
     {
         string hpAttr;
+        string attrName = type == PropType.Health ? "propHAttr" : "propMAttr";
 
-        if (type == PropType.Health)
+        if (PhotonNetwork.room.CustomProperties[attrName] != null)
         {
-            hpAttr = (string)PhotonNetwork.room.CustomProperties["propHAttr"];
+            hpAttr = (string)PhotonNetwork.room.CustomProperties[attrName];
             if(hpAttr.Length == 0)
             {
                 return;
@@ -75,9 +77,9 @@ public class PropBehavior : MonoBehaviour
         {
             string[] prop = HP_ATTR[i].Split(','); 
 
-            if (float.Parse(prop[0]) == transform.position.x)
+            if (float.Parse(prop[0], CultureInfo.InvariantCulture) == transform.position.x)
             {
-                if (float.Parse(prop[1]) == transform.position.y)
+                if (float.Parse(prop[1], CultureInfo.InvariantCulture) == transform.position.y)
                 {
                     needToRemove = i;
                     break;
@@ -104,6 +106,6 @@ public class PropBehavior : MonoBehaviour
             }
         }
 
-        PhotonNetwork.room.SetCustomProperties(new Hashtable() { { "propHAttr", hpAttr } });         
+        PhotonNetwork.room.SetCustomProperties(new Hashtable() { { attrName, hpAttr } });         
     }
 }

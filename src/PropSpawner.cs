@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -31,7 +32,8 @@ public class PropSpawner : Photon.PunBehaviour
         // own.
         if (!PhotonNetwork.isMasterClient)
         {
-            InitPropsFromHashTable();
+            InitPropsFromHashTable("propHAttr", 1);
+            InitPropsFromHashTable("propMAttr", 0);
         }
     }
 
@@ -50,11 +52,12 @@ public class PropSpawner : Photon.PunBehaviour
     }
 
     /// <summary>
-    /// Reads the "x,y|x,y" list from propHAttr and spawns every entry with prefab index 1.
+    /// Reads the "x,y|x,y" list from attrName and spawns every entry with prefab index key: 1 for
+    /// the health props in propHAttr, 0 for the money props in propMAttr.
     /// </summary>
-    private void InitPropsFromHashTable()
+    private void InitPropsFromHashTable(string attrName, int key)
     {
-        string propHAttr = (string)PhotonNetwork.room.CustomProperties["propHAttr"];
+        string propHAttr = (string)PhotonNetwork.room.CustomProperties[attrName];
 
         if (propHAttr == null) 
             return;
@@ -67,18 +70,19 @@ public class PropSpawner : Photon.PunBehaviour
         for (int i = 0; i < allPowerups.Length; i++)
         {
             string[] allparams = allPowerups[i].Split(',');
-            SpawnProp(1, new Vector3(float.Parse(allparams[0]), float.Parse(allparams[1])));
+            SpawnProp(key, new Vector3(float.Parse(allparams[0], CultureInfo.InvariantCulture), float.Parse(allparams[1], CultureInfo.InvariantCulture)));
         }
     }
 
     /// <summary>
-    /// Examples: an empty string plus (1.5, 2) gives "1.5,2"; adding (3, 4) then gives "1.5,2|3,4".
+    /// Examples: an empty or missing list plus (1.5, 2) gives "1.5,2"; adding (3, 4) then gives
+    /// "1.5,2|3,4", in every locale.
     /// </summary>
     private string InsertNewValue(Vector3 pos, string props)
     {
-        if (props == string.Empty)
-            return pos.x + "," + pos.y;
-        else props += "|" + pos.x + "," + pos.y;
+        if (string.IsNullOrEmpty(props))
+            return pos.x.ToString(CultureInfo.InvariantCulture) + "," + pos.y.ToString(CultureInfo.InvariantCulture);
+        else props += "|" + pos.x.ToString(CultureInfo.InvariantCulture) + "," + pos.y.ToString(CultureInfo.InvariantCulture);
 
         return props;
     }

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Example;
+using ExitGames.Client.Photon;
 using UnityEngine;
 using Xunit;
 
@@ -229,7 +231,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PropsSpawnEveryTenSecondsOnFreePointsAndHealthPropsAreRecorded()
+        public void PropsSpawnEveryTenSecondsOnFreePointsAndAreRecorded()
         {
             Play();
             Park();
@@ -242,9 +244,12 @@ namespace Game.Tests
             PropBehavior[] props = Props();
             Vector3[] points = { new Vector3(-12f, 0f), new Vector3(0f, -12f), new Vector3(0f, 0f), new Vector3(0f, 12f), new Vector3(12f, 0f) };
             Assert.Equal(points, props.Select(p => p.transform.position).OrderBy(v => v.x).ThenBy(v => v.y));
-            string[] health = props.Where(p => p.type == PropType.Health).Select(p => p.transform.position.x + "," + p.transform.position.y).ToArray();
-            Assert.NotEmpty(health);
-            Assert.Equal(health, ((string)PhotonNetwork.room.CustomProperties["propHAttr"]).Split('|'));
+            foreach (var (type, attr) in new[] { (PropType.Health, "propHAttr"), (PropType.Money, "propMAttr") })
+            {
+                string[] recorded = props.Where(p => p.type == type).Select(p => p.transform.position.x + "," + p.transform.position.y).ToArray();
+                Assert.NotEmpty(recorded);
+                Assert.Equal(recorded, ((string)PhotonNetwork.room.CustomProperties[attr]).Split('|'));
+            }
         }
 
         [Fact]
@@ -272,15 +277,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ALaterJoinerRebuildsTheHealthPropsOfTheRoom()
+        public void ALaterJoinerRebuildsTheRecordedPropsOfTheRoomInAnyLocale()
         {
-            Host.HoldRoom("TDM", "RED", "0,12|12,0");
+            CultureInfo previous = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Host.HoldRoom("TDM", "RED", "0,12|12.5,0").SetCustomProperties(new Hashtable { { "propMAttr", "-12,0" } });
             Play();
+            CultureInfo.CurrentCulture = previous;
             Assert.False(PhotonNetwork.isMasterClient);
             Host.Wait(20f);
-            PropBehavior[] props = Props();
-            Assert.All(props, p => Assert.Equal(PropType.Health, p.type));
-            Assert.Equal(new[] { new Vector3(0f, 12f), new Vector3(12f, 0f) }, props.Select(p => p.transform.position).OrderBy(v => v.x));
+            var props = Props().OrderBy(p => p.transform.position.x).Select(p => (p.type, p.transform.position));
+            Assert.Equal(new[] { (PropType.Money, new Vector3(-12f, 0f)), (PropType.Health, new Vector3(0f, 12f)), (PropType.Health, new Vector3(12.5f, 0f)) }, props);
         }
 
         [Fact]

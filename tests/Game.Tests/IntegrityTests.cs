@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Acme.Joys;
@@ -42,16 +43,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PickingUpOneRecordedHealthPropKeepsTheOthers()
+        public void PickingUpOneRecordedPropKeepsTheOthersInAnyLocale()
         {
             Play();
             PlayerController player = Spawn();
-            PhotonNetwork.room.SetCustomProperties(new Hashtable { { "propHAttr", "0,12|12,0|-12,0" } });
+            PhotonNetwork.room.SetCustomProperties(new Hashtable { { "propHAttr", "0,12|12,0|-12,0" }, { "propMAttr", "0,12.5|12,0" } });
             GameObject prop = UnityEngine.Object.Instantiate(Host.Prefabs.HealthProp, new Vector3(0f, 12f), Quaternion.identity);
+            GameObject money = UnityEngine.Object.Instantiate(Host.Prefabs.MoneyProp, new Vector3(0f, 12.5f), Quaternion.identity);
+            CultureInfo previous = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             player.transform.position = new Vector3(0f, 12f);
             Host.Wait(0.1f);
-            Assert.False(prop);
+            CultureInfo.CurrentCulture = previous;
+            Assert.False(prop || money);
             Assert.Equal("12,0|-12,0", PhotonNetwork.room.CustomProperties["propHAttr"]);
+            Assert.Equal("12,0", PhotonNetwork.room.CustomProperties["propMAttr"]);
         }
 
         [Fact]
