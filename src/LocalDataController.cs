@@ -29,7 +29,7 @@ public class LocalDataController
 	private readonly string KEY_FUNNY_MEN = "FUNNY";
 	private readonly string KEY_LAST_LANGUAGE = "LANGUAGE";
 
-	private bool firstload = true;
+	private bool firstload = false;
 
 	public LocalDataController()
 	{
@@ -47,9 +47,9 @@ public class LocalDataController
 
 			PlayerPrefs.SetFloat (KEY_FUNNY_MEN, 0f);
 
-			// After this, IsFirstLoad returns false on the run that created the keys. On every
-			// later run it returns true.
-			firstload = false;
+			// IsFirstLoad returns true on the run that created the keys, and false on every later
+			// run.
+			firstload = true;
 
 			lastLanguage = string.Empty;
 		} else

@@ -16,7 +16,7 @@ namespace Game.Tests
         {
             Assert.Equal("Menu", Engine.SceneName);
             Assert.NotNull(ServiceProvider.GetSettings());
-            Assert.NotNull(ServiceProvider.GetStorage());
+            Assert.True(ServiceProvider.GetStorage().IsFirstLoad());
             Assert.NotNull(ServiceProvider.GetHashComparer());
             Assert.NotNull(ServiceProvider.GetBannerController());
             Assert.NotNull(ServiceProvider.GetAdSdk());
@@ -138,6 +138,7 @@ namespace Game.Tests
             PlayerPrefs.SetFloat("DRAW", 2f);
             PlayerPrefs.Save();
             Host.Boot();
+            Assert.False(ServiceProvider.GetStorage().IsFirstLoad());
             Assert.Equal(new[] { "7", "3", "75", "2" }, new[] { "ProfileKills", "ProfileDeaths", "ProfileWins", "ProfileDraws" }.Select(Text));
         }
 
