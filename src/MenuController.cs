@@ -38,7 +38,8 @@ public class MenuController : MonoBehaviour
 
     public void OnClickSettings()
     {
-        // The exit button stays hidden while the settings window is open.
+        // The exit button stays hidden while the settings window is open and comes back when it
+        // closes.
         settingsWindow.SetActive(true);
         exitButton.SetActive(false);
     }
@@ -51,6 +52,7 @@ public class MenuController : MonoBehaviour
     public void OnClickCloseSettings()
     {
         settingsWindow.SetActive(false);
+        exitButton.SetActive(true);
     }
 
     public void InitiateLoading()

@@ -125,6 +125,7 @@ namespace Game.Tests
 
             Host.Click("CloseSettings");
             Assert.False(Shown("SettingsWindow"));
+            Assert.True(Shown("Exit"));
         }
 
         [Fact]
