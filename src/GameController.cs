@@ -208,9 +208,9 @@ public class GameController : Photon.PunBehaviour
 
     private void CreatePlayer()
     {
-        // A float from 0 to just under 6, truncated to index 0 to 5, so each team spawn array must
+        // An index from 0 to 5 (the int overload excludes its top), so each team spawn array must
         // hold at least SPAWNPOINTS_NUM points. The DM branch uses its own array length instead.
-        float i = UnityEngine.Random.Range(0f, SPAWNPOINTS_NUM);
+        float i = UnityEngine.Random.Range(0, (int)SPAWNPOINTS_NUM);
         Vector3 pointP;
 
         string team = playerCustomProperties[teamAttr] as string;

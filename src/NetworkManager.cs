@@ -76,7 +76,7 @@ public class NetworkManager : Photon.PunBehaviour
 
         // Blank names get a random surname, and line breaks are removed before the name is sent to
         // Photon.
-        name = name.Replace(System.Environment.NewLine, string.Empty);
+        name = name.Replace("\r", string.Empty).Replace("\n", string.Empty);
 
         PhotonNetwork.playerName = name;
 

@@ -31,7 +31,7 @@ public class PlayerInfoFollow : MonoBehaviour
 
     void Awake()
     {
-        popUpYcoord = popUpText.transform.position.y;
+        popUpYcoord = popUpText.transform.localPosition.y;
         language = ServiceProvider.GetLanguageManager();
         language.OnChangeLanguage += OnChangeLanguage;
         OnChangeLanguage(language);

@@ -210,6 +210,7 @@ public class UIController : MonoBehaviour
         killMessage.text = message;
         killMessage.gameObject.SetActive(true);
 
+        StopAllCoroutines();
         StartCoroutine(HideKillMessage());
     }
 
@@ -301,12 +302,12 @@ public class UIController : MonoBehaviour
     /// </summary>
     public void UpdatePlayerStats(List<PlayerStats> stats)
     {
-        // Declared outside the loop, so a row whose team is neither RED nor BLUE keeps the
-        // previous row's icon.
+        // Reset for each row, so a team other than RED or BLUE gets no icon.
         string team = string.Empty;
 
         for (int i = 0; i < stats.Count; ++i)
         {
+            team = string.Empty;
             if(stats[i].team == "RED")
             {
                 team = redTeamIcon;
@@ -396,8 +397,7 @@ public class UIController : MonoBehaviour
     #endregion
 
     /// <summary>
-    /// Each kill message starts its own timer, so an earlier timer can hide a newer message before
-    /// its 1.5 s are up.
+    /// Each kill message stops the earlier timer and starts its own, so it stays up for 1.5 s.
     /// </summary>
     IEnumerator HideKillMessage()
     {
