@@ -53,18 +53,10 @@ public class PropBehavior : MonoBehaviour
 
     void RemoveFromRoomProperties()
     {
-        string hpAttr;
         string attrName = type == PropType.Health ? "propHAttr" : "propMAttr";
+        string hpAttr = (string)PhotonNetwork.room.CustomProperties[attrName];
 
-        if (PhotonNetwork.room.CustomProperties[attrName] != null)
-        {
-            hpAttr = (string)PhotonNetwork.room.CustomProperties[attrName];
-            if(hpAttr.Length == 0)
-            {
-                return;
-            }
-        }
-        else
+        if (string.IsNullOrEmpty(hpAttr))
         {
             return;
         }

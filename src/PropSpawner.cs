@@ -80,9 +80,11 @@ public class PropSpawner : Photon.PunBehaviour
     /// </summary>
     private string InsertNewValue(Vector3 pos, string props)
     {
+        string entry = pos.x.ToString(CultureInfo.InvariantCulture) + "," + pos.y.ToString(CultureInfo.InvariantCulture);
+
         if (string.IsNullOrEmpty(props))
-            return pos.x.ToString(CultureInfo.InvariantCulture) + "," + pos.y.ToString(CultureInfo.InvariantCulture);
-        else props += "|" + pos.x.ToString(CultureInfo.InvariantCulture) + "," + pos.y.ToString(CultureInfo.InvariantCulture);
+            return entry;
+        else props += "|" + entry;
 
         return props;
     }

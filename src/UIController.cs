@@ -302,12 +302,10 @@ public class UIController : MonoBehaviour
     /// </summary>
     public void UpdatePlayerStats(List<PlayerStats> stats)
     {
-        // Reset for each row, so a team other than RED or BLUE gets no icon.
-        string team = string.Empty;
-
         for (int i = 0; i < stats.Count; ++i)
         {
-            team = string.Empty;
+            // Reset for each row, so a team other than RED or BLUE gets no icon.
+            string team = string.Empty;
             if(stats[i].team == "RED")
             {
                 team = redTeamIcon;
