@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using Example;
 using ExitGames.Client.Photon;
@@ -279,11 +278,11 @@ namespace Game.Tests
         [Fact]
         public void ALaterJoinerRebuildsTheRecordedPropsOfTheRoomInAnyLocale()
         {
-            CultureInfo previous = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-            Host.HoldRoom("TDM", "RED", "0,12|12.5,0").SetCustomProperties(new Hashtable { { "propMAttr", "-12,0" } });
-            Play();
-            CultureInfo.CurrentCulture = previous;
+            InCulture("de-DE", () =>
+            {
+                Host.HoldRoom("TDM", "RED", "0,12|12.5,0").SetCustomProperties(new Hashtable { { "propMAttr", "-12,0" } });
+                Play();
+            });
             Assert.False(PhotonNetwork.isMasterClient);
             Host.Wait(20f);
             var props = Props().OrderBy(p => p.transform.position.x).Select(p => (p.type, p.transform.position));

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using Example;
@@ -93,6 +94,21 @@ namespace Game.Tests
                 }
             }
             throw new ArgumentException(field);
+        }
+
+        /// <summary>Runs the steps with that culture's number format, then puts the previous one back.</summary>
+        protected static void InCulture(string culture, Action steps)
+        {
+            CultureInfo previous = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo(culture);
+            try
+            {
+                steps();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = previous;
+            }
         }
 
         protected static object Call(object target, string method, params object[] args)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Acme.Joys;
@@ -50,11 +49,11 @@ namespace Game.Tests
             PhotonNetwork.room.SetCustomProperties(new Hashtable { { "propHAttr", "0,12|12,0|-12,0" }, { "propMAttr", "0,12.5|12,0" } });
             GameObject prop = UnityEngine.Object.Instantiate(Host.Prefabs.HealthProp, new Vector3(0f, 12f), Quaternion.identity);
             GameObject money = UnityEngine.Object.Instantiate(Host.Prefabs.MoneyProp, new Vector3(0f, 12.5f), Quaternion.identity);
-            CultureInfo previous = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-            player.transform.position = new Vector3(0f, 12f);
-            Host.Wait(0.1f);
-            CultureInfo.CurrentCulture = previous;
+            InCulture("de-DE", () =>
+            {
+                player.transform.position = new Vector3(0f, 12f);
+                Host.Wait(0.1f);
+            });
             Assert.False(prop || money);
             Assert.Equal("12,0|-12,0", PhotonNetwork.room.CustomProperties["propHAttr"]);
             Assert.Equal("12,0", PhotonNetwork.room.CustomProperties["propMAttr"]);
