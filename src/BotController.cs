@@ -1,15 +1,13 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Action = BotController.SelfMethod3Params;
-using Action2 = BotController.SelfMethod;
 
 public class BotController : MonoBehaviour
 {
-	public delegate void SelfMethod(BotController objs);
-	public delegate void SelfMethod3Params(BotController objs, int killerID, string killerName);
-	public event Action DeathEvent;
-	public event Action2 NeedPathEvent;
+	public delegate void SelfMethod(BotController bot);
+	public delegate void SelfMethod3Params(BotController bot, int killerID, string killerName);
+	public event SelfMethod3Params DeathEvent;
+	public event SelfMethod NeedPathEvent;
 
 	//----------
 	[SerializeField]
@@ -75,11 +73,11 @@ public class BotController : MonoBehaviour
 	bool destroyed;
 	bool startPath = true;
 
-	Vector2 offsetDX;
+	Vector2 strafeCenter;
 	bool isStrafe;
 	Vector3 strafePos;
 
-	float squadRad = 6;
+	float strafeZoneSize = 6;
 
 	public Weapon Weapon
 	{
@@ -209,7 +207,7 @@ public class BotController : MonoBehaviour
 
 	void CalculateStrafeZone()
 	{
-		offsetDX = new Vector2(transform.position.x, transform.position.y);
+		strafeCenter = new Vector2(transform.position.x, transform.position.y);
 	}
 
 	void RotateToTarget()
@@ -228,11 +226,11 @@ public class BotController : MonoBehaviour
 		{
 			if (!reloading && currentBullets > 0)
 			{
-				Vector2 dirBack = spawnPoint.transform.position - transform.position;
+				Vector2 toMuzzle = spawnPoint.transform.position - transform.position;
 
 				// A wall between the body centre and the muzzle stops the shot, so bullets are
 				// never spawned on the far side of a wall the bot is pressed against.
-				if (Physics2D.Raycast(transform.position, dirBack, dirBack.magnitude, maskWalls))
+				if (Physics2D.Raycast(transform.position, toMuzzle, toMuzzle.magnitude, maskWalls))
 				{
 					return;
 				}
@@ -324,9 +322,9 @@ public class BotController : MonoBehaviour
 
 	void SpawnDeathProp()
 	{
-		GameObject backPrefab = Instantiate(deathBodyPrefab, transform.position, transform.rotation);
+		GameObject deathBody = Instantiate(deathBodyPrefab, transform.position, transform.rotation);
 		// The body left on death is removed after 3.5 seconds.
-		Destroy(backPrefab, 3.5f);
+		Destroy(deathBody, 3.5f);
 	}
 
 	public void SetNewPath(List<Transform> _waypoints)
@@ -388,9 +386,9 @@ public class BotController : MonoBehaviour
 				break;
 
 			curIters++;
-			// The candidate is drawn from a square of side squadRad (6) centred on the zone, so at
+			// The candidate is drawn from a square of side strafeZoneSize (6) centred on the zone, so at
 			// most 3 units off on each axis.
-			strafePos = new Vector3(Random.Range(-squadRad * 0.5f, squadRad * 0.5f) + offsetDX.x, Random.Range(-squadRad * 0.5f, squadRad * 0.5f) + offsetDX.y);
+			strafePos = new Vector3(Random.Range(-strafeZoneSize * 0.5f, strafeZoneSize * 0.5f) + strafeCenter.x, Random.Range(-strafeZoneSize * 0.5f, strafeZoneSize * 0.5f) + strafeCenter.y);
 			float dist = (transform.position - strafePos).magnitude;
 			// A 0.5-radius circle swept toward the candidate rejects spots whose path touches
 			// maskWalkable.
@@ -402,7 +400,7 @@ public class BotController : MonoBehaviour
 
 		// After 5 blocked tries the bot falls back to the zone centre.
 		if (!findSpot)
-			strafePos = offsetDX;
+			strafePos = strafeCenter;
 	}
 
 	void FixedUpdate()

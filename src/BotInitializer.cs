@@ -28,7 +28,7 @@ public class BotInitializer : PunBehaviour {
     private List<BotController> bots;
     private List<PlayerStats> botStats;
     private bool botsInitialized = false, botsActive = false;
-    private Coroutine BotActivatingCoroutine;
+    private Coroutine botActivatingCoroutine;
     private GlobalSettings settings;
 
     private void Start() {
@@ -36,7 +36,7 @@ public class BotInitializer : PunBehaviour {
         botStats = new List<PlayerStats>();
         settings = ServiceProvider.GetSettings();
         if (PhotonNetwork.isMasterClient) {
-            BotActivatingCoroutine = StartCoroutine(EnableBots());
+            botActivatingCoroutine = StartCoroutine(EnableBots());
         }
     }
 
@@ -245,15 +245,15 @@ public class BotInitializer : PunBehaviour {
     public override void OnPhotonPlayerDisconnected(PhotonPlayer other) {
         // A count of one means the local client is alone in the room.
         if (PhotonNetwork.playerList.Length == 1) {
-            BotActivatingCoroutine = StartCoroutine(EnableBots(10.0f));
+            botActivatingCoroutine = StartCoroutine(EnableBots(10.0f));
         }
     }
 
     public override void OnPhotonPlayerConnected(PhotonPlayer newPlayer) {
         // Only the master client owns the bots, so other clients never touch them.
         if (PhotonNetwork.isMasterClient && PhotonNetwork.playerList.Length > 1) {
-            if (BotActivatingCoroutine != null) {
-                StopCoroutine(BotActivatingCoroutine);
+            if (botActivatingCoroutine != null) {
+                StopCoroutine(botActivatingCoroutine);
             }
 
             // Also stops pending respawn coroutines, so dead bots stay hidden with the rest.

@@ -7,12 +7,12 @@ public class CameraFollow : MonoBehaviour
     public float smooth;
     public float koef = 2;
 
-    private Vector3 specificVector;
+    private Vector3 followPosition;
     private Vector3 offsetDirection;
 
     private Camera cam;
 
-    private PlayerAxis axises;
+    private PlayerAxis axes;
 
     private float dx, dy;
 
@@ -25,20 +25,20 @@ public class CameraFollow : MonoBehaviour
     {
         if (target)
         {
-            dx = axises.lookFront.Value;
-            dy = axises.lookSideways.Value;
+            dx = axes.lookFront.Value;
+            dy = axes.lookSideways.Value;
 
             offsetDirection = new Vector3(dx, dy).normalized;
-            specificVector = new Vector3((float)target.transform.position.x, (float)target.transform.position.y, transform.position.z) + offsetDirection * koef;
+            followPosition = new Vector3((float)target.transform.position.x, (float)target.transform.position.y, transform.position.z) + offsetDirection * koef;
 
-            transform.position = Vector3.Lerp(transform.position, specificVector, smooth * Time.deltaTime);
+            transform.position = Vector3.Lerp(transform.position, followPosition, smooth * Time.deltaTime);
         }
     }
 
-    public void EnableFollowing(GameObject _target, float zoom, PlayerAxis _axises)
+    public void EnableFollowing(GameObject _target, float zoom, PlayerAxis _axes)
     {
         target = _target;
-        axises = _axises;
+        axes = _axes;
 
         cam.orthographicSize = zoom;
 

@@ -32,7 +32,7 @@ public class CompareTimer : MonoBehaviour
         else
         {
             Debug.LogWarning("WRONG, CLOSE APPLICATION");
-            ServiceProvider.GetStorage().RememberAsAGoodMan();
+            ServiceProvider.GetStorage().RememberAsCheater();
         }
     }
 

@@ -119,7 +119,7 @@ public class GameController : Photon.PunBehaviour
         UpdateRoundStats();
         UpdatePlayerStats();
         UpdateLeaderboard();
-        StartCoroutine(ResreshStats());
+        StartCoroutine(RefreshStats());
 
         analytics.SendEvent(analytics.GAME_START, new Dictionary<string, string>() { {"players",PhotonNetwork.playerList.Length.ToString() } });
     }
@@ -211,28 +211,28 @@ public class GameController : Photon.PunBehaviour
         // An index from 0 to 5 (the int overload excludes its top), so each team spawn array must
         // hold at least SPAWNPOINTS_NUM points. The DM branch uses its own array length instead.
         float i = UnityEngine.Random.Range(0, (int)SPAWNPOINTS_NUM);
-        Vector3 pointP;
+        Vector3 spawnPosition;
 
         string team = playerCustomProperties[teamAttr] as string;
         if (team == "BLUE")
         {
-            pointP = spawnPointsBlue[(int)i].position;
+            spawnPosition = spawnPointsBlue[(int)i].position;
         }
         else if (team == "RED")
         {
-            pointP = spawnPointsRed[(int)i].position;
+            spawnPosition = spawnPointsRed[(int)i].position;
         }
         else
         {
             int pointIndex = UnityEngine.Random.Range(0, spawnPointsDM.Length);
-            pointP = spawnPointsDM[pointIndex].position;
+            spawnPosition = spawnPointsDM[pointIndex].position;
         }
 
         playerCustomProperties[weaponAttr] = defaultWeapon.weaponName;
 
         PhotonNetwork.player.SetCustomProperties(playerCustomProperties);
 
-        player = PhotonNetwork.Instantiate(playerPrefab.name, pointP, Quaternion.identity, 0).GetComponent<PlayerController>();
+        player = PhotonNetwork.Instantiate(playerPrefab.name, spawnPosition, Quaternion.identity, 0).GetComponent<PlayerController>();
         player.UpdateMoneyEvent += PickMoney;
         player.KillEvent += CheckKill;
         player.ShotEvent += UpdateShotsValue;
@@ -408,8 +408,8 @@ public class GameController : Photon.PunBehaviour
         {
             if (botStats != null)
             {
-                var victimclass = botStats.Find(x => x.uniqueID == id);
-                victimclass.kills++;
+                var killerStats = botStats.Find(x => x.uniqueID == id);
+                killerStats.kills++;
             }
         }
         else
@@ -571,7 +571,7 @@ public class GameController : Photon.PunBehaviour
         uiController.UpdatePlayersInRoom(count);
     }
 
-    private IEnumerator ResreshStats()
+    private IEnumerator RefreshStats()
     {
         while (true)
         {

@@ -22,7 +22,7 @@ public class HashComparer
 	/// Joins the numbers with no separator before hashing. The result is the raw 16-byte digest
 	/// read as ASCII, and it is used only for equality checks.
 	/// </summary>
-	private string InitializeHash(float[] args)
+	private string GetHash(float[] args)
 	{
 		string retVal = string.Empty;
 
@@ -73,7 +73,7 @@ public class HashComparer
 		foreach (Weapon wpn in weapons)
 		{
 			float[] st = FormArrayFromData (wpn);
-			originalHashes.Add (wpn.weaponKey, InitializeHash (st));
+			originalHashes.Add (wpn.weaponKey, GetHash (st));
 		}
 	}
 
@@ -87,7 +87,7 @@ public class HashComparer
 		{
 			float[] st = FormArrayFromData (wpn);
 
-			if (!string.Equals (originalHashes [wpn.weaponKey], InitializeHash (st)))
+			if (!string.Equals (originalHashes [wpn.weaponKey], GetHash (st)))
 				return false;
 		}
 

@@ -15,7 +15,7 @@ public class LocalDataController
 	private float draws;
 
 
-	private bool isFunny;
+	private bool isCheater;
 	private readonly string KEY_FIRST_LOAD = "GAME";
 	private readonly string KEY_PLAYER_NAME = "NICKNAME";
 
@@ -26,10 +26,10 @@ public class LocalDataController
 	private readonly string KEY_LOSE_NUM = "LOSE";
 	private readonly string KEY_DRAW_NUM = "DRAW";
 
-	private readonly string KEY_FUNNY_MEN = "FUNNY";
+	private readonly string KEY_CHEATER = "FUNNY";
 	private readonly string KEY_LAST_LANGUAGE = "LANGUAGE";
 
-	private bool firstload = false;
+	private bool firstLoad = false;
 
 	public LocalDataController()
 	{
@@ -45,11 +45,11 @@ public class LocalDataController
 			PlayerPrefs.SetFloat (KEY_LOSE_NUM, 0f);
 			PlayerPrefs.SetFloat (KEY_DRAW_NUM, 0f);
 
-			PlayerPrefs.SetFloat (KEY_FUNNY_MEN, 0f);
+			PlayerPrefs.SetFloat (KEY_CHEATER, 0f);
 
 			// IsFirstLoad returns true on the run that created the keys, and false on every later
 			// run.
-			firstload = true;
+			firstLoad = true;
 
 			lastLanguage = string.Empty;
 		} else
@@ -61,7 +61,7 @@ public class LocalDataController
 			draws = PlayerPrefs.GetFloat (KEY_DRAW_NUM);
 			lastLanguage = PlayerPrefs.GetString (KEY_LAST_LANGUAGE, string.Empty);
 			// The flag is stored as a float: anything above 0 counts as set.
-			isFunny = PlayerPrefs.GetFloat (KEY_FUNNY_MEN) > 0 ? true : false;
+			isCheater = PlayerPrefs.GetFloat (KEY_CHEATER) > 0 ? true : false;
 
 			CalcWinPercentage ();
 		}
@@ -126,7 +126,7 @@ public class LocalDataController
 
 	public bool IsFirstLoad()
 	{
-		return firstload;
+		return firstLoad;
 	}
 
 	public bool CheckKey(string key)
@@ -175,14 +175,14 @@ public class LocalDataController
 		CalcWinPercentage ();
 	}
 
-	public void RememberAsAGoodMan()
+	public void RememberAsCheater()
 	{
 		// Writes only once; repeated calls do nothing.
-		if (isFunny)
+		if (isCheater)
 			return;
 
-		isFunny = true;
-		PlayerPrefs.SetFloat (KEY_FUNNY_MEN, 1f);
+		isCheater = true;
+		PlayerPrefs.SetFloat (KEY_CHEATER, 1f);
 		PlayerPrefs.Save ();
 
 

@@ -254,9 +254,9 @@ public class PlayerController : Photon.PunBehaviour
     {
         if (allowToShoot && !reloading && currentBullets > 0)
         {
-            Vector2 dist = spawnPoint.transform.position - transform.position;
+            Vector2 toMuzzle = spawnPoint.transform.position - transform.position;
 
-            if(Physics2D.Raycast(transform.position, dist, dist.magnitude, wallMask))
+            if(Physics2D.Raycast(transform.position, toMuzzle, toMuzzle.magnitude, wallMask))
             {
                 return;
             }

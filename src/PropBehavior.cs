@@ -54,20 +54,20 @@ public class PropBehavior : MonoBehaviour
     void RemoveFromRoomProperties()
     {
         string attrName = type == PropType.Health ? "propHAttr" : "propMAttr";
-        string hpAttr = (string)PhotonNetwork.room.CustomProperties[attrName];
+        string record = (string)PhotonNetwork.room.CustomProperties[attrName];
 
-        if (string.IsNullOrEmpty(hpAttr))
+        if (string.IsNullOrEmpty(record))
         {
             return;
         }
 
-        string[] HP_ATTR = hpAttr.Split(new char[1] { '|' }); // all data
+        string[] entries = record.Split(new char[1] { '|' }); // all data
 
         int needToRemove = -1;
 
-        for (int i = 0; i < HP_ATTR.Length; i++)
+        for (int i = 0; i < entries.Length; i++)
         {
-            string[] prop = HP_ATTR[i].Split(','); 
+            string[] prop = entries[i].Split(','); 
 
             if (float.Parse(prop[0], CultureInfo.InvariantCulture) == transform.position.x)
             {
@@ -79,25 +79,25 @@ public class PropBehavior : MonoBehaviour
             }
         }
 
-        hpAttr = string.Empty;
+        record = string.Empty;
 
-        for (int i = 0; i < HP_ATTR.Length; i++)
+        for (int i = 0; i < entries.Length; i++)
         {
             if(i == needToRemove)
             {
                 continue;
             }
 
-            if (hpAttr == string.Empty)
+            if (record == string.Empty)
             {
-                hpAttr = HP_ATTR[i];
+                record = entries[i];
             }
             else
             {
-                hpAttr += "|" + HP_ATTR[i];
+                record += "|" + entries[i];
             }
         }
 
-        PhotonNetwork.room.SetCustomProperties(new Hashtable() { { attrName, hpAttr } });         
+        PhotonNetwork.room.SetCustomProperties(new Hashtable() { { attrName, record } });         
     }
 }

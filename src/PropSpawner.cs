@@ -57,20 +57,20 @@ public class PropSpawner : Photon.PunBehaviour
     /// </summary>
     private void InitPropsFromHashTable(string attrName, int key)
     {
-        string propHAttr = (string)PhotonNetwork.room.CustomProperties[attrName];
+        string record = (string)PhotonNetwork.room.CustomProperties[attrName];
 
-        if (propHAttr == null) 
+        if (record == null) 
             return;
 
-        if (propHAttr.Length == 0) 
+        if (record.Length == 0) 
             return;
 
-        string[] allPowerups = propHAttr.Split('|');
+        string[] allPowerups = record.Split('|');
 
         for (int i = 0; i < allPowerups.Length; i++)
         {
-            string[] allparams = allPowerups[i].Split(',');
-            SpawnProp(key, new Vector3(float.Parse(allparams[0], CultureInfo.InvariantCulture), float.Parse(allparams[1], CultureInfo.InvariantCulture)));
+            string[] coords = allPowerups[i].Split(',');
+            SpawnProp(key, new Vector3(float.Parse(coords[0], CultureInfo.InvariantCulture), float.Parse(coords[1], CultureInfo.InvariantCulture)));
         }
     }
 
@@ -115,8 +115,8 @@ public class PropSpawner : Photon.PunBehaviour
     [PunRPC]
     private void SpawnProp(int key, Vector3 pos)
     {
-         GameObject prefab = Instantiate(propPrefabs[key]);
-         prefab.transform.position = pos;
+         GameObject prop = Instantiate(propPrefabs[key]);
+         prop.transform.position = pos;
     }
 
 }

@@ -37,11 +37,11 @@ public class PushManager
 			// Continuing the example, the first offset is 28 h = 100800 s.
 			nextTime = nextTime.AddDays (1);
 			int timeOffset = (int)nextTime.Subtract (currentTime).TotalSeconds;
-			DayOfWeek dayOfWeak = nextTime.DayOfWeek;
+			DayOfWeek dayOfWeek = nextTime.DayOfWeek;
 			// IDs 201 to 207 are fixed, so calling this again reuses the same seven IDs. The
 			// repeat interval is 604800 s = 7 × 24 × 3600.
 			push.CallStatic ("StartRepeatPush",
-				201 + i, (long) timeOffset, (long)secondsInWeek, pushTitle, GetTextDependsOnDayOfWeak(dayOfWeak, language));
+				201 + i, (long) timeOffset, (long)secondsInWeek, pushTitle, GetTextDependsOnDayOfWeek(dayOfWeek, language));
 		}	
 	}
 
@@ -49,7 +49,7 @@ public class PushManager
 	/// Monday, Wednesday and Friday share text 1, and Tuesday and Thursday share text 2. Saturday
 	/// and Sunday get their own texts.
 	/// </summary>
-	private static string GetTextDependsOnDayOfWeak (DayOfWeek day, SmartLocalization.LanguageManager language)
+	private static string GetTextDependsOnDayOfWeek (DayOfWeek day, SmartLocalization.LanguageManager language)
 	{
 		string textPush = string.Empty;
 

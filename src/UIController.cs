@@ -136,14 +136,14 @@ public class UIController : MonoBehaviour
         languageManager = ServiceProvider.GetLanguageManager();
     }
 
-    public void SetAxisMove(Axis a1 , Axis a2)
+    public void SetAxisMove(Axis axisX , Axis axisY)
     {
-        leftJoystick.Listen(a1, a2);
+        leftJoystick.Listen(axisX, axisY);
     }
 
-    public void SetAxisDirection(Axis a1 , Axis a2)
+    public void SetAxisDirection(Axis axisX , Axis axisY)
     {
-        rightJoystick.Listen(a1, a2);
+        rightJoystick.Listen(axisX, axisY);
     }
 
     /// <summary>
@@ -360,7 +360,7 @@ public class UIController : MonoBehaviour
         {
            // Raises the event for every toggled displayer. With none pressed, the window still
            // closes without a respawn.
-           if(w.IsTooglePressed())
+           if(w.IsTogglePressed())
             {
                 this.OnRespawnEvent(w.weaponKey);
             }

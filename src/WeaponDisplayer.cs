@@ -85,7 +85,7 @@ public class WeaponDisplayer : MonoBehaviour {
         toggle.value = true;
     }
 
-    public bool IsTooglePressed()
+    public bool IsTogglePressed()
     {
         return toggle.value;
     }
