@@ -29,7 +29,7 @@ public class CameraFollow : MonoBehaviour
             dy = axes.lookSideways.Value;
 
             offsetDirection = new Vector3(dx, dy).normalized;
-            followPosition = new Vector3((float)target.transform.position.x, (float)target.transform.position.y, transform.position.z) + offsetDirection * koef;
+            followPosition = new Vector3(target.transform.position.x, target.transform.position.y, transform.position.z) + offsetDirection * koef;
 
             transform.position = Vector3.Lerp(transform.position, followPosition, smooth * Time.deltaTime);
         }

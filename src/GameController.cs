@@ -7,7 +7,7 @@ using Acme.Advertise;
 
 public class GameController : Photon.PunBehaviour
 {
-    private const float SPAWNPOINTS_NUM = 6;
+    private const int SPAWNPOINTS_NUM = 6;
     private const int MESSAGES_TOTAL = 5;
 
     [SerializeField]
@@ -210,17 +210,17 @@ public class GameController : Photon.PunBehaviour
     {
         // An index from 0 to 5 (the int overload excludes its top), so each team spawn array must
         // hold at least SPAWNPOINTS_NUM points. The DM branch uses its own array length instead.
-        float i = UnityEngine.Random.Range(0, (int)SPAWNPOINTS_NUM);
+        int i = UnityEngine.Random.Range(0, SPAWNPOINTS_NUM);
         Vector3 spawnPosition;
 
         string team = playerCustomProperties[teamAttr] as string;
         if (team == "BLUE")
         {
-            spawnPosition = spawnPointsBlue[(int)i].position;
+            spawnPosition = spawnPointsBlue[i].position;
         }
         else if (team == "RED")
         {
-            spawnPosition = spawnPointsRed[(int)i].position;
+            spawnPosition = spawnPointsRed[i].position;
         }
         else
         {
@@ -509,10 +509,8 @@ public class GameController : Photon.PunBehaviour
             }
             else
             {
-                float kills = 0;
-                float deaths = 0;
-                kills = p.CustomProperties[killsAttr] != null ? (float)p.CustomProperties[killsAttr] : 0;
-                deaths = p.CustomProperties[deathsAttr] != null ? (float)p.CustomProperties[deathsAttr] : 0;
+                float kills = p.CustomProperties[killsAttr] != null ? (float)p.CustomProperties[killsAttr] : 0;
+                float deaths = p.CustomProperties[deathsAttr] != null ? (float)p.CustomProperties[deathsAttr] : 0;
                 string team = p.CustomProperties[teamAttr] != null ? (string)p.CustomProperties[teamAttr] : string.Empty;
 
                 pl = new PlayerStats(team, p.NickName, -1, kills, deaths, p.ID);

@@ -32,14 +32,12 @@ public class HashComparer
 		var tmpSource = Encoding.ASCII.GetBytes (retVal);
 		var tmpHash = md5.ComputeHash (tmpSource);
 
-		var retString = Encoding.ASCII.GetString (tmpHash);
-
-		return retString;
+		return Encoding.ASCII.GetString (tmpHash);
 	}
 
 	private float[] FormArrayFromData(Weapon wpn)
 	{
-		float[] allStat = new float[]
+		return new float[]
 		{
 			SumAll (wpn.dropStart),
 			SumAll (wpn.dropEnd),
@@ -50,8 +48,6 @@ public class HashComparer
 			SumAll (wpn.lifeTimeProgress),
 			SumAll (wpn.spreadProgress)
 		};
-
-		return allStat;
 	}
 
 	private float SumAll(float[] args)

@@ -61,7 +61,7 @@ public class LocalDataController
 			draws = PlayerPrefs.GetFloat (KEY_DRAW_NUM);
 			lastLanguage = PlayerPrefs.GetString (KEY_LAST_LANGUAGE, string.Empty);
 			// The flag is stored as a float: anything above 0 counts as set.
-			isCheater = PlayerPrefs.GetFloat (KEY_CHEATER) > 0 ? true : false;
+			isCheater = PlayerPrefs.GetFloat (KEY_CHEATER) > 0;
 
 			CalcWinPercentage ();
 		}

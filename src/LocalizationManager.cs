@@ -19,7 +19,6 @@ public class LocalizationManager : MonoBehaviour
     {
         language = ServiceProvider.GetLanguageManager();
         storage = ServiceProvider.GetStorage();
-        GlobalSettings settings = ServiceProvider.GetSettings();
 
         string loadedLanguage = language.CurrentlyLoadedCulture.languageCode;
         Debug.LogWarning(loadedLanguage + "current loaded language");
@@ -30,12 +29,12 @@ public class LocalizationManager : MonoBehaviour
         {
             if(languagesButton[i].name == loadedLanguage)
             {
-                languagesButton[i].gameObject.SetActive(true);
+                languagesButton[i].SetActive(true);
                 selector = i;
                 continue;
             }
 
-            languagesButton[i].gameObject.SetActive(false);
+            languagesButton[i].SetActive(false);
         }
     }
 

@@ -137,9 +137,7 @@ public class NetworkManager : Photon.PunBehaviour
     {
         Debug.LogWarning("DemoAnimator/Launcher: OnDisconnectedFromPhoton() was called by PUN");
 
-        string reasonPlayer = string.Empty;
-
-        menuUI.DenyLoading(reasonPlayer);
+        menuUI.DenyLoading(string.Empty);
     }
 
     /// <summary>

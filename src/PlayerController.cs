@@ -138,7 +138,7 @@ public class PlayerController : Photon.PunBehaviour
         }
 
         string wpnName = (string)photonView.owner.CustomProperties["Weapon"];
-        weaponSprite.sprite = ServiceProvider.GetSettings().weaponSystem.weapons.Find(x => x.weaponName == (wpnName)).weaponSprite;
+        weaponSprite.sprite = ServiceProvider.GetSettings().weaponSystem.weapons.Find(x => x.weaponName == wpnName).weaponSprite;
 
         StartCoroutine(StartSpawningImmortality());
     }
@@ -324,7 +324,7 @@ public class PlayerController : Photon.PunBehaviour
 
         health -= power;
 
-        if ((float)health <= 0 && !destroyed)
+        if (health <= 0 && !destroyed)
         {
             destroyed = true;
 

@@ -80,7 +80,7 @@ public class PlayerInfoFollow : MonoBehaviour
         }
 
         popUpText.gameObject.SetActive(true);
-        popUpText.gameObject.transform.DOLocalMoveY(popUpYcoord + 0.3f, 0.3f);
+        popUpText.transform.DOLocalMoveY(popUpYcoord + 0.3f, 0.3f);
 
         StartCoroutine(HidePopUpMessage());
     }
@@ -89,7 +89,7 @@ public class PlayerInfoFollow : MonoBehaviour
     {
         yield return new WaitForSeconds(popUpMessageTime);
         popUpText.gameObject.SetActive(false);
-        popUpText.gameObject.transform.localPosition = new Vector3(0f, popUpYcoord);
+        popUpText.transform.localPosition = new Vector3(0f, popUpYcoord);
     }
 
     IEnumerator HideReloading(float time)

@@ -61,7 +61,7 @@ public class PropBehavior : MonoBehaviour
             return;
         }
 
-        string[] entries = record.Split(new char[1] { '|' }); // all data
+        string[] entries = record.Split('|'); // all data
 
         int needToRemove = -1;
 

@@ -21,15 +21,13 @@ public class PushManager
 	/// </summary>
 	public static void Initialize(SmartLocalization.LanguageManager language)
 	{
-		string message = language.GetTextValue (keyPushOne);
-
 		AndroidJavaClass push = new AndroidJavaClass ("com.acme.push.PushManager");
 
 		DateTime currentTime = DateTime.Now;
 		DateTime nextTime = DateTime.Now;
 		// Shifts only the hour to 14; minutes and seconds are kept. At 10:30 now, nextTime becomes
 		// 14:30 today.
-		nextTime = nextTime.AddHours ((int)(14 - nextTime.Hour));
+		nextTime = nextTime.AddHours (14 - nextTime.Hour);
 
 		for(int i = 0; i < 7; i++)
 		{

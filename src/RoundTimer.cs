@@ -71,7 +71,7 @@ public class RoundTimer : MonoBehaviour
     {
         // With roundDuration 300 and 120.7 seconds elapsed, timer is 179.3 and the label shows
         // 179.
-        float timer = (float)roundDuration - ((float)PhotonNetwork.time - roomStartingTime);
+        float timer = roundDuration - ((float)PhotonNetwork.time - roomStartingTime);
 
         if (timer > 0)
         {
