@@ -130,7 +130,7 @@ public class BotController : MonoBehaviour
 		currentWaypoint = 0;
 
 		weaponSprite.sprite = weapon.weaponSprite;
-		botSprite.sprite = team == "BLUE" ? blueSprite : redSprite;
+		botSprite.sprite = team == PlayerTeam.BLUE ? blueSprite : redSprite;
 
 		// The health bar is built only on the first call. Later calls reuse the bot and reset its
 		// state instead.

@@ -48,21 +48,21 @@ public class BotInitializer : PunBehaviour {
             // so no two bots and no bot and host share a name.
             nicknamesToExclude.Add(PhotonNetwork.player.NickName);
             string botName;
-            if (settings.gameType == "TDM") {
+            if (settings.gameType == AppUtils.GAME_TDM) {
                 botName = NameRandomizer.GetRandomName(nicknamesToExclude);
                 nicknamesToExclude.Add(botName);
                 // Bot IDs are negative so they never collide with player IDs; RunSpawn relies on a
                 // negative killer ID meaning a bot did the kill.
-                CreateBot("RED", -1, botName);
+                CreateBot(PlayerTeam.RED, -1, botName);
                 botName = NameRandomizer.GetRandomName(nicknamesToExclude);
                 nicknamesToExclude.Add(botName);
-                CreateBot("RED", -2, botName);
+                CreateBot(PlayerTeam.RED, -2, botName);
                 botName = NameRandomizer.GetRandomName(nicknamesToExclude);
                 nicknamesToExclude.Add(botName);
-                CreateBot("BLUE", -3, botName);
+                CreateBot(PlayerTeam.BLUE, -3, botName);
                 botName = NameRandomizer.GetRandomName(nicknamesToExclude);
                 nicknamesToExclude.Add(botName);
-                CreateBot("BLUE", -4, botName);
+                CreateBot(PlayerTeam.BLUE, -4, botName);
             }
             else {
                 // Free-for-all bots use their negative ID as the team string ("-1" to "-4"), so
@@ -93,14 +93,14 @@ public class BotInitializer : PunBehaviour {
             List<Transform> randPath = null;
             Vector3 spawnPt = Vector3.zero;
             switch (settings.gameType) {
-                case "DM":
+                case AppUtils.GAME_DM:
                     // One random index picks both the spawn point and the path, so dmPaths must
                     // hold at least as many entries as spawnPointsDM, paired by position.
                     var index = UnityEngine.Random.Range(0, spawnPointsDM.Count);
                     randPath = dmPaths[index].points;
                     spawnPt = spawnPointsDM[index].position;
                     break;
-                case "TDM":
+                case AppUtils.GAME_TDM:
                     randPath = GetRandomTeamStartPath(bot.Team);
                     spawnPt = GetRandomTeamSpawnPoint(bot.Team);
                     break;
@@ -158,7 +158,7 @@ public class BotInitializer : PunBehaviour {
     }
 
     private void SetNewPath(BotController bot) {
-        if (settings.gameType == "DM") {
+        if (settings.gameType == AppUtils.GAME_DM) {
             // Free-for-all bots always continue on the first middle path.
             bot.SetNewPath(dmMiddlePath[0].points);
         }
@@ -186,12 +186,12 @@ public class BotInitializer : PunBehaviour {
         List<Transform> randPath = null;
         Vector3 spawnPt = Vector3.zero;
         switch (settings.gameType) {
-            case "DM":
+            case AppUtils.GAME_DM:
                 var index = UnityEngine.Random.Range(0, spawnPointsDM.Count);
                 randPath = dmPaths[index].points;
                 spawnPt = spawnPointsDM[index].position;
                 break;
-            case "TDM":
+            case AppUtils.GAME_TDM:
                 randPath = GetRandomTeamStartPath(bot.Team);
                 spawnPt = GetRandomTeamSpawnPoint(bot.Team);
                 break;
@@ -217,7 +217,7 @@ public class BotInitializer : PunBehaviour {
     }
 
     private Vector3 GetRandomTeamSpawnPoint(string team) {
-        if (team == "RED") {
+        if (team == PlayerTeam.RED) {
             return spawnPointsRed[UnityEngine.Random.Range(0, spawnPointsRed.Count)].position;
         }
 
@@ -225,7 +225,7 @@ public class BotInitializer : PunBehaviour {
     }
 
     private List<Transform> GetRandomTeamStartPath(string team) {
-        if (team == "RED") {
+        if (team == PlayerTeam.RED) {
             return redStartPaths[UnityEngine.Random.Range(0, redStartPaths.Count)].points;
         }
 
@@ -233,7 +233,7 @@ public class BotInitializer : PunBehaviour {
     }
 
     private List<Transform> GetRandomTeamMiddlePath(string team) {
-        if (team == "RED") {
+        if (team == PlayerTeam.RED) {
             return redPaths[UnityEngine.Random.Range(0, redPaths.Count)].points;
         }
 

@@ -83,10 +83,10 @@ public class GameController : Photon.PunBehaviour
 
         messageSystem = new MessageSystem(uiController, playerKDA, SetBonusMoney);
 
-        killsAttr = "Kills";
-        deathsAttr = "Deaths";
-        teamAttr = "Team";
-        weaponAttr = "Weapon";
+        killsAttr = AppUtils.PROPERTY_KILLS;
+        deathsAttr = AppUtils.PROPERTY_DEATHS;
+        teamAttr = AppUtils.PROPERTY_TEAM;
+        weaponAttr = AppUtils.PROPERTY_WEAPON;
         // Takes the second AudioSource on this object, so it needs at least two.
         audioSrc = GetComponents<AudioSource>()[1];
 
@@ -121,7 +121,7 @@ public class GameController : Photon.PunBehaviour
         UpdateLeaderboard();
         StartCoroutine(RefreshStats());
 
-        analytics.SendEvent(analytics.GAME_START, new Dictionary<string, string>() { {"players",PhotonNetwork.playerList.Length.ToString() } });
+        analytics.SendEvent(analytics.GAME_START, new Dictionary<string, string>() { {analytics.KEY_PLAYERS,PhotonNetwork.playerList.Length.ToString() } });
     }
 
     private void OnChangeLanguage(SmartLocalization.LanguageManager thisLanguageManager)
@@ -144,17 +144,17 @@ public class GameController : Photon.PunBehaviour
         int redTeam = 0;
         int blueTeam = 0;
 
-        if (settings.gameType == "TDM")
+        if (settings.gameType == AppUtils.GAME_TDM)
         {
             foreach (var pl in PhotonNetwork.playerList)
             {
                 string team = pl.CustomProperties[teamAttr] as string;
                 switch (team)
                 {
-                    case "RED":
+                    case PlayerTeam.RED:
                         ++redTeam;
                         break;
-                    case "BLUE":
+                    case PlayerTeam.BLUE:
                         ++blueTeam;
                         break;
                 }
@@ -163,20 +163,20 @@ public class GameController : Photon.PunBehaviour
             // New players join the smaller team; on a tie the team is chosen at random.
             if (redTeam > blueTeam)
             {
-                playerCustomProperties[teamAttr] = "BLUE";
+                playerCustomProperties[teamAttr] = PlayerTeam.BLUE;
             }
             else if (redTeam < blueTeam)
             {
-                playerCustomProperties[teamAttr] = "RED";
+                playerCustomProperties[teamAttr] = PlayerTeam.RED;
             }
             else
             {
                 int flag = UnityEngine.Random.Range(0, 2);
-                if (flag == 1) playerCustomProperties[teamAttr] = "RED";
-                else playerCustomProperties[teamAttr] = "BLUE";
+                if (flag == 1) playerCustomProperties[teamAttr] = PlayerTeam.RED;
+                else playerCustomProperties[teamAttr] = PlayerTeam.BLUE;
             }
         }
-        else if (settings.gameType == "DM")
+        else if (settings.gameType == AppUtils.GAME_DM)
         {
             // In DM every player is their own team, keyed by player ID, so no two players share a
             // team value.
@@ -214,11 +214,11 @@ public class GameController : Photon.PunBehaviour
         Vector3 spawnPosition;
 
         string team = playerCustomProperties[teamAttr] as string;
-        if (team == "BLUE")
+        if (team == PlayerTeam.BLUE)
         {
             spawnPosition = spawnPointsBlue[i].position;
         }
-        else if (team == "RED")
+        else if (team == PlayerTeam.RED)
         {
             spawnPosition = spawnPointsRed[i].position;
         }
@@ -257,7 +257,7 @@ public class GameController : Photon.PunBehaviour
             // Price is the cost of the next level: at state 2 it reads weaponCost[3]. State 4 is
             // the top level and gets -1 as "no upgrade". weaponCost therefore needs at least
             // state+2 entries for every non-max state.
-            weaponState[i].price = weaponState[i].state != 4 ?
+            weaponState[i].price = weaponState[i].state != WeaponState.LEVEL_5 ?
                 weaponSystem.weapons.Find(x => x.weaponKey == weaponState[i].key)
                 .weaponCost[(int)weaponState[i].state + 1] :
                 -1;
@@ -377,14 +377,14 @@ public class GameController : Photon.PunBehaviour
         //check who looser and who winer
         string enemyTeam = PhotonNetwork.player.CustomProperties[teamAttr] as string;
         string teamColor;
-        if (enemyTeam == "BLUE")
+        if (enemyTeam == PlayerTeam.BLUE)
         {
-            enemyTeam = "RED";
+            enemyTeam = PlayerTeam.RED;
             teamColor = "[ff0000]";
         }
         else
         {
-            enemyTeam = "BLUE";
+            enemyTeam = PlayerTeam.BLUE;
             teamColor = "[0000ff]";
         }
         // A death scores a point for the opposing team, read and rewritten through room
@@ -433,7 +433,7 @@ public class GameController : Photon.PunBehaviour
             {
                 playerCustomProperties[killsAttr] = playerKDA.Kills += 1;
 
-                string teamColor = PhotonNetwork.player.CustomProperties[teamAttr] as string == "BLUE" ? "[ff0000]" : "[0000ff]";
+                string teamColor = PhotonNetwork.player.CustomProperties[teamAttr] as string == PlayerTeam.BLUE ? "[ff0000]" : "[0000ff]";
                 uiController.ShowKillMessage(language.GetTextValue(messageKillKey) + " " + teamColor + "[b]" + victim + "[/b][-]");
 
                 updateProperties = true;
@@ -480,8 +480,8 @@ public class GameController : Photon.PunBehaviour
     #region leaderboard stats
     private void UpdateRoundStats()
     {
-        uiController.UpdateBlueScore((float)PhotonNetwork.room.CustomProperties["BLUE"]);
-        uiController.UpdateRedScore((float)PhotonNetwork.room.CustomProperties["RED"]);
+        uiController.UpdateBlueScore((float)PhotonNetwork.room.CustomProperties[PlayerTeam.BLUE]);
+        uiController.UpdateRedScore((float)PhotonNetwork.room.CustomProperties[PlayerTeam.RED]);
     }
 
     private void UpdatePlayerStats()
@@ -597,8 +597,8 @@ public class GameController : Photon.PunBehaviour
             RPCKill(killerName, victimName, killerID);
         }
 
-        if (team == "BLUE") team = "RED";
-        else team = "BLUE";
+        if (team == PlayerTeam.BLUE) team = PlayerTeam.RED;
+        else team = PlayerTeam.BLUE;
 
         float enemyScore = (float)PhotonNetwork.room.CustomProperties[team];
         enemyScore++;
@@ -621,8 +621,8 @@ public class GameController : Photon.PunBehaviour
 
         string team = PhotonNetwork.player.CustomProperties[teamAttr] as string;
 
-        float redScore = (float)PhotonNetwork.room.CustomProperties["RED"];
-        float blueScore = (float)PhotonNetwork.room.CustomProperties["BLUE"];
+        float redScore = (float)PhotonNetwork.room.CustomProperties[PlayerTeam.RED];
+        float blueScore = (float)PhotonNetwork.room.CustomProperties[PlayerTeam.BLUE];
 
         string winnerTeam = string.Empty;
 
@@ -630,11 +630,11 @@ public class GameController : Photon.PunBehaviour
         // name.
         if (redScore > blueScore)
         {
-            winnerTeam = "RED";
+            winnerTeam = PlayerTeam.RED;
         }
         else if (blueScore > redScore)
         {
-            winnerTeam = "BLUE";
+            winnerTeam = PlayerTeam.BLUE;
         }
         else if (blueScore == redScore)
         {
@@ -673,7 +673,7 @@ public class GameController : Photon.PunBehaviour
         // and throws.
         int myPlace = playerStats.Find(player => player.nickname == PhotonNetwork.player.NickName && player.uniqueID == PhotonNetwork.player.ID).place;
 
-        if(settings.gameType == "DM")
+        if(settings.gameType == AppUtils.GAME_DM)
         {
             title = playerStats[0].nickname + " " + language.GetTextValue(winPlayerKey);
         }

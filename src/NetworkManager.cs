@@ -47,13 +47,13 @@ public class NetworkManager : Photon.PunBehaviour
 
     public void PlayDM()
     {
-        settings.gameType = "DM";
+        settings.gameType = AppUtils.GAME_DM;
         Connect();
     }
 
     public void PlayTDM()
     {
-        settings.gameType = "TDM";
+        settings.gameType = AppUtils.GAME_TDM;
         Connect();
     }
 
@@ -105,7 +105,7 @@ public class NetworkManager : Photon.PunBehaviour
     /// </summary>
     private void JoinRandomRoom()
     {
-        ExitGames.Client.Photon.Hashtable prop = new ExitGames.Client.Photon.Hashtable() { { "roomReady", true }, { "GAME_TYPE", settings.gameType } };
+        ExitGames.Client.Photon.Hashtable prop = new ExitGames.Client.Photon.Hashtable() { { AppUtils.PROPERTY_ROOM_READY, true }, { AppUtils.GAME_TYPE, settings.gameType } };
 
         PhotonNetwork.JoinRandomRoom(prop, playersPerRoom);
     }

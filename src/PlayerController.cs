@@ -121,23 +121,23 @@ public class PlayerController : Photon.PunBehaviour
             crosshair.SetActive(false);
         }
 
-        if (photonView.owner.CustomProperties["Team"] as string == "RED")
+        if (photonView.owner.CustomProperties[AppUtils.PROPERTY_TEAM] as string == PlayerTeam.RED)
         {
             GetComponent<SpriteRenderer>().sprite = redTeamSprite;
-            team = "RED";
+            team = PlayerTeam.RED;
         }
-        else if (photonView.owner.CustomProperties["Team"] as string == "BLUE")
+        else if (photonView.owner.CustomProperties[AppUtils.PROPERTY_TEAM] as string == PlayerTeam.BLUE)
         {
             GetComponent<SpriteRenderer>().sprite = blueTeamSprite;
-            team = "BLUE";
+            team = PlayerTeam.BLUE;
         }
         else 
         {
             GetComponent<SpriteRenderer>().sprite = blueTeamSprite;
-            team = photonView.owner.CustomProperties["Team"] as string;
+            team = photonView.owner.CustomProperties[AppUtils.PROPERTY_TEAM] as string;
         }
 
-        string wpnName = (string)photonView.owner.CustomProperties["Weapon"];
+        string wpnName = (string)photonView.owner.CustomProperties[AppUtils.PROPERTY_WEAPON];
         weaponSprite.sprite = ServiceProvider.GetSettings().weaponSystem.weapons.Find(x => x.weaponName == wpnName).weaponSprite;
 
         StartCoroutine(StartSpawningImmortality());

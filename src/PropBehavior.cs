@@ -53,7 +53,7 @@ public class PropBehavior : MonoBehaviour
 
     void RemoveFromRoomProperties()
     {
-        string attrName = type == PropType.Health ? "propHAttr" : "propMAttr";
+        string attrName = type == PropType.Health ? AppUtils.PROPERTY_HEALTH_ATTRIBUTE : AppUtils.PROPERTY_MONEY_ATTRIBUTE;
         string record = (string)PhotonNetwork.room.CustomProperties[attrName];
 
         if (string.IsNullOrEmpty(record))

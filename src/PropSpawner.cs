@@ -32,8 +32,8 @@ public class PropSpawner : Photon.PunBehaviour
         // own.
         if (!PhotonNetwork.isMasterClient)
         {
-            InitPropsFromHashTable("propHAttr", 1);
-            InitPropsFromHashTable("propMAttr", 0);
+            InitPropsFromHashTable(AppUtils.PROPERTY_HEALTH_ATTRIBUTE, 1);
+            InitPropsFromHashTable(AppUtils.PROPERTY_MONEY_ATTRIBUTE, 0);
         }
     }
 
@@ -99,8 +99,8 @@ public class PropSpawner : Photon.PunBehaviour
         {
             int randomProp = Random.Range(0, propPrefabs.Length);
 
-            // Type 0 is recorded under propHAttr and every other type under propMAttr.
-            string attrName = (int)propPrefabs[randomProp].GetComponent<PropBehavior>().type == 0 ? "propHAttr" : "propMAttr";
+            // Health is recorded under propHAttr and every other type under propMAttr.
+            string attrName = propPrefabs[randomProp].GetComponent<PropBehavior>().type == PropType.Health ? AppUtils.PROPERTY_HEALTH_ATTRIBUTE : AppUtils.PROPERTY_MONEY_ATTRIBUTE;
 
             string propValue = (string)PhotonNetwork.room.CustomProperties[attrName];
             propValue = InsertNewValue(spawnPoints[spawnIndex].position, propValue);

@@ -47,16 +47,16 @@ public class RoundTimer : MonoBehaviour
             ExitGames.Client.Photon.Hashtable attributes = new ExitGames.Client.Photon.Hashtable
             {
                 {timeAttr, roomStartingTime},
-                {"BLUE", 0.0f },
-                {"RED", 0.0f },
-                {"propHAttr", string.Empty },
-                {"roomReady", true },
-                {"GAME_TYPE", settings.gameType }
+                {PlayerTeam.BLUE, 0.0f },
+                {PlayerTeam.RED, 0.0f },
+                {AppUtils.PROPERTY_HEALTH_ATTRIBUTE, string.Empty },
+                {AppUtils.PROPERTY_ROOM_READY, true },
+                {AppUtils.GAME_TYPE, settings.gameType }
             };
 
             PhotonNetwork.room.SetCustomProperties(attributes);
 
-            string[] lobbyAttributes = { "roomReady", "GAME_TYPE" };
+            string[] lobbyAttributes = { AppUtils.PROPERTY_ROOM_READY, AppUtils.GAME_TYPE };
 
             PhotonNetwork.room.SetPropertiesListedInLobby(lobbyAttributes);
         }

@@ -164,11 +164,11 @@ public class UIController : MonoBehaviour
 
             // Reset for each row, so a team other than RED or BLUE gets no icon.
             string team = string.Empty;
-            if (stats[i].team == "RED")
+            if (stats[i].team == PlayerTeam.RED)
             {
                 team = redTeamIcon;
             }
-            else if (stats[i].team == "BLUE")
+            else if (stats[i].team == PlayerTeam.BLUE)
             {
                 team = blueTeamIcon;
             }
@@ -237,7 +237,7 @@ public class UIController : MonoBehaviour
             // multiplied by pellet count for the shotgun only: min 20 and max 40 with 5 pellets
             // give 30 / 100 * 5 = 1.5, clamped to 1. Fire rate is 0.3 divided by the interval, so
             // 0.6 gives 0.5. Range is lifetime over 18, so 9 gives 0.5.
-            if (stateIndex != -1)
+            if (stateIndex != WeaponState.CLOSED)
                 weapons[i].UpdateStats(Mathf.Clamp01((wpn.minDamageProgress[stateIndex] + wpn.maxDamageProgress[stateIndex]) * .5f / 100f * (weapons[i].weaponKey == WeaponKey.SHOTGUN ? wpn.bulletNumProgress[stateIndex] : 1f)), Mathf.Clamp01(.3f / wpn.firerateProgress[stateIndex]), Mathf.Clamp01(wpn.lifeTimeProgress[stateIndex] / 18f));
             else
                 weapons[i].UpdateStats(0f, 0f, 0f);
@@ -306,10 +306,10 @@ public class UIController : MonoBehaviour
         {
             // Reset for each row, so a team other than RED or BLUE gets no icon.
             string team = string.Empty;
-            if(stats[i].team == "RED")
+            if(stats[i].team == PlayerTeam.RED)
             {
                 team = redTeamIcon;
-            }else if(stats[i].team == "BLUE")
+            }else if(stats[i].team == PlayerTeam.BLUE)
             {
                 team = blueTeamIcon;
             }

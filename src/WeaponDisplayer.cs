@@ -60,7 +60,7 @@ public class WeaponDisplayer : MonoBehaviour {
     public void UpdateAvailable(float value)
     {
         // -1 means locked. The toggle is disabled and the lock image is shown.
-        if (value == -1)
+        if (value == WeaponState.CLOSED)
         {
             toggle.enabled = false;
             closeImg.SetActive(true);
