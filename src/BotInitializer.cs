@@ -168,17 +168,17 @@ public class BotInitializer : PunBehaviour {
         }
     }
 
-    private void RunSpawn(BotController obj, int killerID, string killerName) {
-        gameController.AddBotKilling(obj.Team, obj.nickname, killerName, killerID);
+    private void RunSpawn(BotController bot, int killerID, string killerName) {
+        gameController.AddBotKilling(bot.Team, bot.nickname, killerName, killerID);
         // Kills by real players are not counted here; only a bot killer's stats entry is
         // incremented.
         if (killerID < 0) {
             botStats.Find(x => x.uniqueID == killerID).kills++;
         }
 
-        botStats.Find(x => x.uniqueID == obj.uniqueID).deaths++;
-        obj.gameObject.SetActive(false);
-        StartCoroutine(ImitateRespawn(obj));
+        botStats.Find(x => x.uniqueID == bot.uniqueID).deaths++;
+        bot.gameObject.SetActive(false);
+        StartCoroutine(ImitateRespawn(bot));
     }
 
     IEnumerator ImitateRespawn(BotController bot) {

@@ -83,7 +83,7 @@ public class Bullet : MonoBehaviour
             if (!penetration)
             {
                 MarkAsDestroy();
-                var explosion = DynamicObjectPool.instance.GetBulletDestroy((Vector3)hit.point + transform.right * bulletExplosionOffset, transform.rotation);
+                var explosion = DynamicObjectPool.instance.GetBulletExplosion((Vector3)hit.point + transform.right * bulletExplosionOffset, transform.rotation);
                 explosion.GetComponent<Animator>().Play(animClip.name);
             }
         }
@@ -103,14 +103,14 @@ public class Bullet : MonoBehaviour
             if (!penetration)
             {
                 MarkAsDestroy();
-                var explosion = DynamicObjectPool.instance.GetBulletDestroy((Vector3)hit.point + transform.right * bulletExplosionOffset, transform.rotation);
+                var explosion = DynamicObjectPool.instance.GetBulletExplosion((Vector3)hit.point + transform.right * bulletExplosionOffset, transform.rotation);
                 explosion.GetComponent<Animator>().Play(animClip.name);
             }
         }
         else if(hit.collider.tag == "Wall")
         {
             MarkAsDestroy();
-            var explosion = DynamicObjectPool.instance.GetBulletDestroy((Vector3)hit.point + transform.right * bulletExplosionOffset, transform.rotation);
+            var explosion = DynamicObjectPool.instance.GetBulletExplosion((Vector3)hit.point + transform.right * bulletExplosionOffset, transform.rotation);
             explosion.GetComponent<Animator>().Play(animClip.name);
         }
     }

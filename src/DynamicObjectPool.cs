@@ -44,21 +44,21 @@ public class DynamicObjectPool : MonoBehaviour
         return bullet;
     }
 
-    public GameObject GetBulletDestroy(Vector3 position, Quaternion rotation)
+    public GameObject GetBulletExplosion(Vector3 position, Quaternion rotation)
     {
-        var bullet = bulletsExplosion.Find(x => x.activeInHierarchy == false);
+        var explosion = bulletsExplosion.Find(x => x.activeInHierarchy == false);
 
-        if (bullet == null)
+        if (explosion == null)
         {
-            bullet = GameObject.Instantiate(bulletExplosionPrefab);
-            bulletsExplosion.Add(bullet);
-            bullet.transform.SetParent(this.transform);
+            explosion = GameObject.Instantiate(bulletExplosionPrefab);
+            bulletsExplosion.Add(explosion);
+            explosion.transform.SetParent(this.transform);
         }
 
-        bullet.transform.position = position;
-        bullet.transform.rotation = rotation;
-        bullet.SetActive(true);
+        explosion.transform.position = position;
+        explosion.transform.rotation = rotation;
+        explosion.SetActive(true);
 
-        return bullet;
+        return explosion;
     }
 }

@@ -11,7 +11,7 @@ public class LocalDataController
 	private float deaths;
 	private float winPercent;
 	private float wins;
-	private float loses;
+	private float losses;
 	private float draws;
 
 
@@ -57,7 +57,7 @@ public class LocalDataController
 			kills = PlayerPrefs.GetFloat (KEY_KILLS);
 			deaths = PlayerPrefs.GetFloat (KEY_DEATHS);
 			wins = PlayerPrefs.GetFloat (KEY_WIN_NUM);
-			loses = PlayerPrefs.GetFloat (KEY_LOSE_NUM);
+			losses = PlayerPrefs.GetFloat (KEY_LOSE_NUM);
 			draws = PlayerPrefs.GetFloat (KEY_DRAW_NUM);
 			lastLanguage = PlayerPrefs.GetString (KEY_LAST_LANGUAGE, string.Empty);
 			// The flag is stored as a float: anything above 0 counts as set.
@@ -139,7 +139,7 @@ public class LocalDataController
 		// Draws are ignored. For example, 3 wins and 1 loss gives (int)(0.75*100) = 75. With no
 		// wins the result is 0, which also avoids dividing by zero when wins and losses are both
 		// 0.
-		winPercent = wins > 0 ? (int)((wins / (wins + loses)) * 100f) : 0;
+		winPercent = wins > 0 ? (int)((wins / (wins + losses)) * 100f) : 0;
 	}
 
 	/// <summary>
@@ -161,8 +161,8 @@ public class LocalDataController
 			PlayerPrefs.SetFloat (KEY_DRAW_NUM, draws);
 			break;
 		case EndGameState.LOSE:
-			loses++;
-			PlayerPrefs.SetFloat (KEY_LOSE_NUM, loses);
+			losses++;
+			PlayerPrefs.SetFloat (KEY_LOSE_NUM, losses);
 			break;
 		case EndGameState.WIN:
 			wins++;

@@ -8,7 +8,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The round itself (jobs 9 to 14): sticks, bullets, deaths and kills, kill streaks, props and
+    /// The round itself: sticks, bullets, deaths and kills, kill streaks, props and
     /// bots. The player stands at (-12, -8), below the wall at x = -8, with the bots frozen in the
     /// corners unless a test places them.
     /// </summary>

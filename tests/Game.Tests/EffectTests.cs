@@ -60,7 +60,7 @@ namespace Game.Tests
             Assert.Equal(Vector3.one, prop.transform.localScale);
             Assert.InRange(prop.GetComponent<Rigidbody2D>().rotation, 4f, 6f);
 
-            GameObject explosion = DynamicObjectPool.instance.GetBulletDestroy(Vector3.zero, Quaternion.identity);
+            GameObject explosion = DynamicObjectPool.instance.GetBulletExplosion(Vector3.zero, Quaternion.identity);
             BotController bot = Find<BotController>();
             bot.GetShot("Ann", 1, 200f);
             Assert.False(bot.gameObject.activeSelf);
